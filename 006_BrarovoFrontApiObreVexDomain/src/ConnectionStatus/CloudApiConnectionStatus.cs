@@ -1,0 +1,41 @@
+using System;
+using System.Threading;
+using Brarovo.Front.Api;
+
+namespace Brarovo.Front.Api.ObreVex.Domain.ConnectionStatus
+{
+    public class CloudApiConnectionStatus
+    {
+        private const string CloudApiConnectionStatusNotificationSubscriptionName = "CloudApiConnectionStatus";
+        /// <summary>
+        /// Manual reset, so once set it stays signalled and every waiter is released; nothing in
+        /// this class resets it.
+        /// </summary>
+        public static readonly EventWaitHandle Connected;
+
+        static CloudApiConnectionStatus()
+        {
+            Connected = new EventWaitHandle(false, EventResetMode.ManualReset);
+
+            // Subscription happens in the static constructor, so it starts on the first access to
+            // the class and requires the plugin context to be ready by then.
+            PluginContext.Operations.GetExternalNotificationSubscription(CloudApiConnectionStatusNotificationSubscriptionName).Subscribe(OnExternalNotificationSubscription);
+        }
+
+        private static void OnExternalNotificationSubscription(string message)
+        {
+            switch (message)
+            {
+                case "Alive":
+                    Connected.Set();
+                    break;
+
+                case "Inactive":
+                default:
+                    // Any message other than "Alive" throws inside the subscription handler rather
+                    // than clearing the Connected signal.
+                    throw new Exception(string.Empty);
+            }
+        }
+    }
+}
