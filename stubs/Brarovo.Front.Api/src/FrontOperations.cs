@@ -1,0 +1,76 @@
+// Stand-in for the till's side of the plug-in SDK (Brarovo.Front.Api): keeps a plug-in's custom data
+// and the kitchen orders in memory while the host runs, and publishes external notifications by name.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using Brarovo.Front.Api.Data.Common;
+using Brarovo.Front.Api.Data.Kitchen;
+
+namespace Brarovo.Front.Api;
+
+public sealed class FrontOperations : IOperationService, INotificationService
+{
+    private readonly ConcurrentDictionary<string, string> customData = new();
+    private readonly ConcurrentDictionary<string, NotificationSubject<string>> externalNotifications = new();
+    private readonly ConcurrentDictionary<Guid, IKitchenOrder> kitchenOrders = new();
+    private readonly NotificationSubject<EntityChangedEventArgs<IKitchenOrder>> kitchenOrderChanged = new();
+
+    public INotificationSubscription<EntityChangedEventArgs<IKitchenOrder>> KitchenOrderChanged => kitchenOrderChanged;
+
+    public void AddOrUpdateCustomData(string key, string data)
+    {
+        customData[key] = data;
+    }
+
+    public IReadOnlyDictionary<string, string> GetAllCustomData()
+    {
+        return new Dictionary<string, string>(customData);
+    }
+
+    public bool TryRemoveCustomData(string key)
+    {
+        return customData.TryRemove(key, out _);
+    }
+
+    public void ClearCustomData()
+    {
+        customData.Clear();
+    }
+
+    public INotificationSubscription<string> GetExternalNotificationSubscription(string name)
+    {
+        return externalNotifications.GetOrAdd(name, _ => new NotificationSubject<string>());
+    }
+
+    /// <summary>
+    /// Another part of the till publishes a message under a name.
+    /// </summary>
+    public void PublishExternalNotification(string name, string message)
+    {
+        externalNotifications.GetOrAdd(name, _ => new NotificationSubject<string>()).Publish(message);
+    }
+
+    public IReadOnlyList<IKitchenOrder> GetKitchenOrders()
+    {
+        return kitchenOrders.Values.ToList();
+    }
+
+    /// <summary>
+    /// The till takes a new or changed kitchen order and tells the plug-ins.
+    /// </summary>
+    public void AddOrUpdateKitchenOrder(IKitchenOrder order)
+    {
+        var changeType = kitchenOrders.ContainsKey(order.Id) ? EntityChangeType.Changed : EntityChangeType.Added;
+        kitchenOrders[order.Id] = order;
+        kitchenOrderChanged.Publish(new EntityChangedEventArgs<IKitchenOrder>(changeType, order));
+    }
+
+    public void RemoveKitchenOrder(Guid orderId)
+    {
+        if (kitchenOrders.TryRemove(orderId, out var order))
+        {
+            kitchenOrderChanged.Publish(new EntityChangedEventArgs<IKitchenOrder>(EntityChangeType.Removed, order));
+        }
+    }
+}
