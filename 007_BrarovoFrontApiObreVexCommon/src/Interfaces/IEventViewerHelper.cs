@@ -1,0 +1,7 @@
+namespace Brarovo.Front.Api.ObreVex.Common.Interfaces
+{
+    public interface IEventViewerHelper
+    {
+        void WriteError(string message);
+    }
+}
