@@ -3,6 +3,7 @@ using Brarovo.Front.Api.ObreVex.Common.Interfaces;
 using Brarovo.Front.Api.ObreVex.Common.LoadingStatus.Interfaces;
 using LoadingStatus.Checker;
 using NLog;
+using ILogger = NLog.ILogger;
 using Brarovo.Front.Api.ObreVex.Common.Helpers;
 using Brarovo.Front.Api.ObreVex.Common.LoadingStatus.Helpers;
 
