@@ -1,0 +1,12 @@
+namespace LightningFront.CommonV2.Enums
+{
+    public enum InputType
+    {
+        None,
+        Cancel,
+        GraphicClosing,
+        Bump,
+        Key,
+        OpCommand
+    }
+}
