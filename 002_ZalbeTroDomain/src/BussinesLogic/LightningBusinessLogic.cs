@@ -23,6 +23,7 @@ using Brarovo.Front.Api.ObreVex.Common.LoadingStatus.Interfaces;
 using Brarovo.MessageChannel.Tcp.Client.Client;
 using Brarovo.MessageChannel.Tcp.Client.Contracts;
 using Brarovo.MessageChannel.Tcp.Client.EventArguments;
+using Splat;
 
 namespace ZalbeTro.Domain.BussinesLogic;
 

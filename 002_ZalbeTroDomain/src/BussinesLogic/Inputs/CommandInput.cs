@@ -5,7 +5,7 @@ using LightningFront.CommonV2.Communication.Interfaces.Inputs;
 namespace ZalbeTro.Domain.BussinesLogic.Inputs
 {
   /// <summary>
-  /// Command from the host; ResendDataToComplete hides the old-orders error.
+  /// Command from the host; ResendDataToComplete and CloseOldOrdersError hide the old-orders error.
   /// </summary>
   public class CommandInput : ICommandInput
   {

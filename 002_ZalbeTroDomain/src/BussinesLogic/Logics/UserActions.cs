@@ -47,7 +47,7 @@ namespace ZalbeTro.Domain.BussinesLogic.Logics
         }
         else if (input is CommandInput commandInput)
         {
-          if (commandInput.command == Constants.IdOperations.ResendDataToComplete)
+          if (commandInput.command is Constants.IdOperations.ResendDataToComplete or Constants.IdOperations.CloseOldOrdersError)
             referral = ActionType.HideOldOrdersErrorWithTimer;
         }
       }
