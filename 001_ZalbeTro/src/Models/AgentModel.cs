@@ -11,7 +11,6 @@ using LightningFront.CommonV2.Enums;
 using LightningFront.CommonV2.Models.Interfaces;
 using LightningFront.CommonV2.Models.Interfaces.Infos.InputInfos;
 using LightningFront.CommonV2.Models.Interfaces.Infos.WindowInfos.Base;
-using LightningFront.CommonV2.Consts;
 
 namespace ZalbeTro.Models
 {
@@ -106,6 +105,7 @@ namespace ZalbeTro.Models
                     }
 
                     break;
+                case InputType.OpCommand:
                 case InputType.Key:
                     switch (action)
                     {

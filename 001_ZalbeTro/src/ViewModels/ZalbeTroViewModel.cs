@@ -306,13 +306,13 @@ namespace ZalbeTro.ViewModels
         }
 
         /// <summary>
-        /// Reports window closing to the plugin as a Cancel input.
+        /// Reports window closing to the agent, which then stops.
         /// </summary>
         public void OnClosed()
         {
             IInputInfo windowClosed = new InputInfo
             {
-                Type = InputType.Cancel
+                Type = InputType.GraphicClosing
             };
             currentAgent.SendAction(windowClosed);
         }
