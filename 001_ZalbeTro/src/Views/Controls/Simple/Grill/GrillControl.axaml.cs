@@ -16,6 +16,9 @@ public partial class GrillControl : ReactiveUserControl<IGrillViewModel>
     public GrillControl()
     {
         InitializeComponent(true);
+        // The layout's grill list is inherited as DataContext first, and ViewModel follows a later
+        // DataContext only while the two were equal, so the tile takes its view model here.
+        DataContextChanged += (_, _) => ViewModel = DataContext as IGrillViewModel;
 
         // Subscriptions live only while the view is active and are disposed on deactivation.
         this.WhenActivated(disposable =>
