@@ -36,6 +36,17 @@ namespace Brarovo.Front.Api.ObreVex.Common.Models
         public string RetryCountUnlimited { get; set; } = "Попытка подключения {0}.";
 
         /// <summary>
+        /// Текст ошибки получения типов мяса от braratro
+        /// </summary>
+        public string BraratroUnavailable { get; set; } =
+            "Не удается получить типы мяса от braratro. Проверьте службу braratro или обратитесь в техническую поддержку.";
+
+        /// <summary>
+        /// Предупреждение о работе на сохраненной копии типов мяса
+        /// </summary>
+        public string BraratroStoredCopy { get; set; } = "Нет связи с braratro: показаны сохраненные типы мяса.";
+
+        /// <summary>
         /// Количество попыток получить данные от braratro
         /// </summary>
         public int MaxRetryGetDataFromBraratro { get; set; } = 3;

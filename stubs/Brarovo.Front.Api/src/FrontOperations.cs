@@ -1,5 +1,6 @@
 // Stand-in for the till's side of the plug-in SDK (Brarovo.Front.Api): keeps a plug-in's custom data
-// and the kitchen orders in memory while the host runs, and publishes external notifications by name.
+// and the kitchen orders in memory while the host runs, and publishes external notifications by name
+// (each one a status: a new subscriber gets the last message at once).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -40,7 +41,7 @@ public sealed class FrontOperations : IOperationService, INotificationService
 
     public INotificationSubscription<string> GetExternalNotificationSubscription(string name)
     {
-        return externalNotifications.GetOrAdd(name, _ => new NotificationSubject<string>());
+        return externalNotifications.GetOrAdd(name, _ => new NotificationSubject<string>(true));
     }
 
     /// <summary>
@@ -48,7 +49,7 @@ public sealed class FrontOperations : IOperationService, INotificationService
     /// </summary>
     public void PublishExternalNotification(string name, string message)
     {
-        externalNotifications.GetOrAdd(name, _ => new NotificationSubject<string>()).Publish(message);
+        externalNotifications.GetOrAdd(name, _ => new NotificationSubject<string>(true)).Publish(message);
     }
 
     public IReadOnlyList<IKitchenOrder> GetKitchenOrders()

@@ -1,5 +1,6 @@
 // Stand-in for the till's plug-in SDK (Brarovo.Front.Api): a stream of notifications a plug-in
-// subscribes to; the till side publishes into it.
+// subscribes to; the till side publishes into it. A status stream hands its last value to every new
+// subscriber.
 using System;
 using System.Collections.Generic;
 
@@ -16,12 +17,29 @@ public interface INotificationSubscription<T>
 public sealed class NotificationSubject<T> : INotificationSubscription<T>
 {
     private readonly List<Action<T>> handlers = new();
+    private readonly bool replayLast;
+    private bool hasLast;
+    private T last;
+
+    public NotificationSubject(bool replayLast = false)
+    {
+        this.replayLast = replayLast;
+    }
 
     public IDisposable Subscribe(Action<T> handler)
     {
+        bool replay;
+        T value;
         lock (handlers)
         {
             handlers.Add(handler);
+            replay = replayLast && hasLast;
+            value = last;
+        }
+
+        if (replay)
+        {
+            handler(value);
         }
 
         return new Unsubscriber(() =>
@@ -42,6 +60,8 @@ public sealed class NotificationSubject<T> : INotificationSubscription<T>
         lock (handlers)
         {
             current = handlers.ToArray();
+            hasLast = true;
+            last = value;
         }
 
         foreach (var handler in current)

@@ -17,6 +17,12 @@ namespace Brarovo.Front.Api.ObreVex.Common.LoadingStatus.Enums
         Graphic,
 
         [Description("Подключение к серверу приложения")]
-        TCPClient
+        TCPClient,
+
+        [Description("Настройки плагина")]
+        PluginSettings,
+
+        [Description("Типы мяса из braratro")]
+        BraratroData
     }
 }

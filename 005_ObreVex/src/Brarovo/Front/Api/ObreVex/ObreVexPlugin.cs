@@ -101,7 +101,7 @@ public sealed class ObreVexPlugin : IFrontPlugin
 	{
 		// The setting file is found under the assembly folder; a failed read is only logged, so
 		// the defaults set on the config object stay in force.
-		string path = Path.Combine(_config.AssemblyPath, @"Par\SettingsBB.xml");
+		string path = Path.Combine(_config.AssemblyPath, "Par", "SettingsBB.xml");
 		try
 		{
 			// Path.Combine returns its second argument unchanged when that argument is already
