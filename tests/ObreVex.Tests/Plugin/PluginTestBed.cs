@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Brarovo.Common.Helpers;
+using Brarovo.Front.Api;
+using Brarovo.Front.Api.ObreVex.Common.Helpers;
+using Brarovo.Front.Api.ObreVex.Common.Models;
+using Brarovo.Front.Api.ObreVex.Domain.Models;
+using Brarovo.Front.Api.ObreVex.Domain.Services;
+using Brarovo.MessageChannel.Tcp.Client.Client;
+using Brarovo.MessageChannel.Tcp.Client.Contracts;
+using Xunit;
+
+namespace ObreVex.Tests.Plugin
+{
+    /// <summary>
+    /// Sets PluginContext up as the till does, with a log the tests can read.
+    /// </summary>
+    internal sealed class TestLog : ILog
+    {
+        public readonly ConcurrentQueue<string> Lines = new ConcurrentQueue<string>();
+
+        public static TestLog Init(Action<string> shutdown = null)
+        {
+            var log = new TestLog();
+            var operations = new FrontOperations();
+            PluginContext.Initialize(log, operations, operations, shutdown);
+            return log;
+        }
+
+        public void Info(string message) => Lines.Enqueue(message);
+        public void Warn(string message) => Lines.Enqueue(message);
+        public void Error(string message) => Lines.Enqueue(message);
+        public void Error(string message, Exception exception) => Lines.Enqueue(message + " " + exception);
+    }
+
+    /// <summary>
+    /// ZalbeTroService joined as ObreVexPlugin joins it, on free ports, with its own storage file and
+    /// a braratro that answers ProductsJson (or none at all).
+    /// </summary>
+    internal sealed class PluginTestBed : IDisposable
+    {
+        public const string ProductsJson = "{\"MeatTypes\":[" +
+            "{\"Id\":\"0aea9e06-5fe5-4d87-a3de-e0bd24a99316\",\"Name\":\"10:1\"}," +
+            "{\"Id\":\"203e42e6-7a9c-4d7b-8a73-9a3bab2feb8d\",\"Name\":\"4:1\"}," +
+            "{\"Id\":\"9ca8c430-b18f-46e6-a942-7894e14cb778\",\"Name\":\"3:1\"}]}";
+
+        public readonly ZalbeTroServiceConfig Config = new ZalbeTroServiceConfig();
+        public readonly TestLog Log = TestLog.Init();
+        public readonly StorageService Storage;
+        public ZalbeTroService Service;
+        private readonly HttpListener braratro;
+        private ProductsService productsService;
+
+        public PluginTestBed(bool braratroUp, int timeSleepWithException = 100)
+        {
+            Config.StorageDbAbsolutePath = Path.Combine(Path.GetTempPath(), $"obrevex-{Guid.NewGuid()}.db");
+            Config.ExceptionSettings.MaxRetryGetDataFromBraratro = 2;
+            Config.ExceptionSettings.TimeSleepWithException = timeSleepWithException;
+            Config.BBSettings.TerminalCode = "BB1";
+            Config.PluginSettings.TcpPortNumber = FreePort();
+            Config.PluginSettings.BraratroInfraUrl = $"http://127.0.0.1:{FreePort()}/";
+            Storage = new StorageService(Config.StorageDbAbsolutePath, Config.GarbageCollector.TimespanWhenRecordObsolete);
+            if (braratroUp)
+            {
+                braratro = new HttpListener();
+                braratro.Prefixes.Add(Config.PluginSettings.BraratroInfraUrl);
+                braratro.Start();
+                Task.Run(AnswerProducts);
+            }
+        }
+
+        public void Start()
+        {
+            var exceptionSettings = Config.ExceptionSettings;
+            var errorParser = new ErrorParser(exceptionSettings);
+            var eventViewerHelper = new EventViewerHelper(null, "Application", "Application", false);
+            var dataService = new BraratroWebDataService(Storage, errorParser, Config.BBSettings.TerminalCode,
+                exceptionSettings.MaxRetryGetDataFromBraratro, exceptionSettings.TimeSleepWithException, eventViewerHelper);
+            productsService = new ProductsService(dataService, exceptionSettings.MaxRetryGetDataFromBraratro, exceptionSettings.TimeSleepWithException);
+            Service = new ZalbeTroService(Storage, productsService, new UhcDiffsService(Storage, Log), dataService, Log,
+                Config, eventViewerHelper, errorParser, 1);
+        }
+
+        public Screen ConnectScreen() => new Screen(Config.PluginSettings.TcpPortNumber);
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private void AnswerProducts()
+        {
+            try
+            {
+                while (true)
+                {
+                    var context = braratro.GetContext();
+                    var body = Encoding.UTF8.GetBytes(ProductsJson);
+                    context.Response.OutputStream.Write(body);
+                    context.Response.Close();
+                }
+            }
+            catch (Exception)
+            {
+                // the listener was closed
+            }
+        }
+
+        public void Dispose()
+        {
+            Service?.StopService();
+            Service?.Dispose();
+            Storage.Dispose();
+            productsService?.Dispose();
+            braratro?.Close();
+            File.Delete(Config.StorageDbAbsolutePath);
+        }
+    }
+
+    /// <summary>
+    /// A grill screen's side of the channel: asks for the view once connected and answers the
+    /// loading status query with its graphic step, as LightningBusinessLogic does.
+    /// </summary>
+    internal sealed class Screen : IDisposable
+    {
+        private readonly ITcpClient client;
+        private readonly BlockingCollection<BurgerMonitorView> views = new BlockingCollection<BurgerMonitorView>();
+        public readonly ManualResetEventSlim Disconnected = new ManualResetEventSlim();
+
+        public Screen(int port)
+        {
+            client = new BrarovoTcpClientConnector(new List<ServerInfo> { new ServerInfo("127.0.0", "1", 0) }, port, 1000, 0, null);
+            client.ServerConnectedEvent += (s, e) => client.SendMessage("RenewLightningView");
+            client.ServerDisconnectedEvent += (s, e) => Disconnected.Set();
+            client.MessageReceivedEvent += (s, e) =>
+            {
+                if (e.Message.StartsWith("TerminalLoadingStatus"))
+                {
+                    var status = new PluginStatus();
+                    status.ComponentStatuses.Add(new ComponentStatus { Id = Brarovo.Front.Api.ObreVex.Common.LoadingStatus.Enums.ComponentDefinitionStateId.Graphic, Status = LoadingStatus.Helpers.Enums.Status.Success });
+                    client.SendMessage("TerminalLoadingStatus " + XmlSerializerHelper.Serialize(status));
+                    return;
+                }
+                views.Add(XmlSerializerHelper.Deserialize<BurgerMonitorView>(e.Message));
+            };
+            client.Start();
+        }
+
+        /// <summary>
+        /// The first view received from now on that matches.
+        /// </summary>
+        public BurgerMonitorView WaitFor(Func<BurgerMonitorView, bool> match)
+        {
+            var deadline = DateTime.Now.AddSeconds(15);
+            while (views.TryTake(out var view, deadline - DateTime.Now > TimeSpan.Zero ? deadline - DateTime.Now : TimeSpan.Zero))
+            {
+                if (match(view))
+                {
+                    return view;
+                }
+            }
+            Assert.Fail("No such view reached the screen");
+            return null;
+        }
+
+        public void Dispose()
+        {
+            client.Stop();
+            client.Dispose();
+        }
+    }
+}
