@@ -1,5 +1,5 @@
 // Stand-in for the outside synchronizer library (Brarovo.Synchronizer): hands on the packages other
-// plug-ins send. Receiving them is not written yet.
+// plug-ins send (UdpDataSyncManager receives them over UDP).
 using System;
 using Brarovo.Synchronizer.EventArguments;
 
