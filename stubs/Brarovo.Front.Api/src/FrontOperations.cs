@@ -1,10 +1,13 @@
 // Stand-in for the till's side of the plug-in SDK (Brarovo.Front.Api): keeps a plug-in's custom data
-// and the kitchen orders in memory while the host runs, and publishes external notifications by name
-// (each one a status: a new subscriber gets the last message at once).
+// (in memory, and in a JSON file when one is named, so that it outlives a restart as the till's does)
+// and the kitchen orders while the host runs, and publishes external notifications by name (each one a
+// status: a new subscriber gets the last message at once).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using Brarovo.Front.Api.Data.Common;
 using Brarovo.Front.Api.Data.Kitchen;
 
@@ -16,12 +19,26 @@ public sealed class FrontOperations : IOperationService, INotificationService
     private readonly ConcurrentDictionary<string, NotificationSubject<string>> externalNotifications = new();
     private readonly ConcurrentDictionary<Guid, IKitchenOrder> kitchenOrders = new();
     private readonly NotificationSubject<EntityChangedEventArgs<IKitchenOrder>> kitchenOrderChanged = new();
+    private readonly string customDataPath;
+
+    /// <summary>
+    /// With a path, custom data is read from that file and written back on every change.
+    /// </summary>
+    public FrontOperations(string customDataPath = null)
+    {
+        this.customDataPath = customDataPath;
+        if (customDataPath != null && File.Exists(customDataPath))
+        {
+            customData = new ConcurrentDictionary<string, string>(JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(customDataPath)));
+        }
+    }
 
     public INotificationSubscription<EntityChangedEventArgs<IKitchenOrder>> KitchenOrderChanged => kitchenOrderChanged;
 
     public void AddOrUpdateCustomData(string key, string data)
     {
         customData[key] = data;
+        SaveCustomData();
     }
 
     public IReadOnlyDictionary<string, string> GetAllCustomData()
@@ -31,12 +48,28 @@ public sealed class FrontOperations : IOperationService, INotificationService
 
     public bool TryRemoveCustomData(string key)
     {
-        return customData.TryRemove(key, out _);
+        var removed = customData.TryRemove(key, out _);
+        SaveCustomData();
+        return removed;
     }
 
     public void ClearCustomData()
     {
         customData.Clear();
+        SaveCustomData();
+    }
+
+    private void SaveCustomData()
+    {
+        if (customDataPath == null)
+        {
+            return;
+        }
+
+        lock (customData)
+        {
+            File.WriteAllText(customDataPath, JsonSerializer.Serialize(customData));
+        }
     }
 
     public INotificationSubscription<string> GetExternalNotificationSubscription(string name)
