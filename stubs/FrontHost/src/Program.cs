@@ -1,8 +1,10 @@
 // Stand-in for the till program that loads the plug-in (the Front host): it does the till's part and no
-// more. It sets PluginContext up (log to the console, custom data kept while it runs, the braratro
-// connection status CloudApiConnectionStatus answered "Alive"), creates ObreVexPlugin, waits until a line
-// is entered, standard input closes or the plug-in asks for Shutdown, and disposes the plug-in.
+// more. It sets PluginContext up (log to the console, custom data kept in FrontHost.customdata.json beside
+// it, kitchen orders from the JSON file named on its command line, the braratro connection status
+// CloudApiConnectionStatus answered "Alive"), creates ObreVexPlugin, waits until a line is entered,
+// standard input closes or the plug-in asks for Shutdown, and disposes the plug-in.
 using System;
+using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Brarovo.Front.Api;
@@ -12,16 +14,17 @@ namespace FrontHost;
 
 internal static class Program
 {
-    private static void Main()
+    private static void Main(string[] args)
     {
         var shutdown = new ManualResetEventSlim();
-        var operations = new FrontOperations();
+        var operations = new FrontOperations(Path.Combine(AppContext.BaseDirectory, "FrontHost.customdata.json"));
         PluginContext.Initialize(new ConsoleLog(), operations, operations, reason =>
         {
             Console.WriteLine($"Shutdown requested by the plug-in: {reason}");
             shutdown.Set();
         });
         operations.PublishExternalNotification("CloudApiConnectionStatus", "Alive");
+        var kitchenOrders = args.Length > 0 ? new KitchenOrdersFile(args[0], operations) : null;
 
         var plugin = new ObreVexPlugin();
         if (!shutdown.IsSet)
@@ -32,6 +35,7 @@ internal static class Program
         var input = Task.Run(Console.In.ReadLine);
         WaitHandle.WaitAny(new[] { shutdown.WaitHandle, ((IAsyncResult)input).AsyncWaitHandle });
 
+        kitchenOrders?.Dispose();
         plugin.Dispose();
         Console.WriteLine("Plug-in disposed.");
     }
