@@ -77,6 +77,16 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Models
         /// Учитывать данные плагина UHC
         /// </summary>
         public bool UhcDataExchangeEnabled { get; set; }
+
+        /// <summary>
+        /// Заказ, последняя позиция которого напечатана раньше этого срока, не считается и вызывает ошибку старых заказов
+        /// </summary>
+        public TimeSpan MaxPrintTime { get; set; } = TimeSpan.FromHours(1);
+
+        /// <summary>
+        /// Создавать тестовый заказ с особыми грилями раз в минуту (DebugSpecialGrillHelper)
+        /// </summary>
+        public bool DebugSpecialGrillEnabled { get; set; }
     }
 
     public class GarbageCollector

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using NLog;
 using LoadingStatus.Helpers.Enums;
@@ -11,7 +14,10 @@ using Brarovo.Front.Api.ObreVex.Common.Interfaces;
 using Brarovo.Front.Api.ObreVex.Common.LoadingStatus.Enums;
 using Brarovo.Front.Api.ObreVex.Common.Models;
 using Brarovo.Front.Api.ObreVex.Domain.BraratroWebModels;
+using Brarovo.Front.Api.Data.Common;
+using Brarovo.Front.Api.Data.Kitchen;
 using Brarovo.Front.Api.ObreVex.Domain.Contracts;
+using Brarovo.Front.Api.ObreVex.Domain.Helpers;
 using Brarovo.Front.Api.ObreVex.Domain.Models;
 using Brarovo.MessageChannel.Tcp.Server;
 
@@ -20,11 +26,15 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
     /// <summary>
     /// Serves the grill screens: listens as the message channel's server on the configured port,
     /// answers their messages and sends every screen the current BurgerMonitorView on each change.
-    /// Starts in its constructor.
+    /// The till's kitchen orders (and the debug orders when that setting is on) go to the product
+    /// distributor once braratro's products are known; a tile's count is the units of its meat type
+    /// (and special grill kind) not prepared yet. Starts in its constructor.
     /// </summary>
     public class ZalbeTroService : IZalbeTroService
     {
         private const string TerminalLoadingStatusMessage = "TerminalLoadingStatus";
+        private const int RefreshOrdersIntervalSeconds = 30;
+        private const int ClearOldOrdersIntervalSeconds = 3600;
 
         private readonly IStorageService storageService;
         private readonly IProductsService productsService;
@@ -35,6 +45,13 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
         private readonly IEventViewerHelper eventViewerHelper;
         private readonly IErrorParser errorParser;
         private readonly BrarovoTcpServer tcpServer;
+        private readonly IiikoPluginDataService pluginDataService;
+        private readonly IBraratroDataSynchronizer dataSynchronizer = new BraratroDataSynchronizer();
+        private readonly IProductDistributor productDistributor;
+        private readonly IScheduler scheduler = new Scheduler();
+        private readonly CancellationTokenSource schedulerCancellation = new CancellationTokenSource();
+        private readonly IDisposable kitchenOrdersSubscription;
+        private readonly DebugSpecialGrillHelper debugSpecialGrillHelper;
 
         /// <summary>
         /// Guards the state the view is built from.
@@ -45,6 +62,20 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
         private BraratroProductsResponse braratroProductsResponse;
         private ErrorAnswer lastError;
         private bool isStopped;
+
+        /// <summary>
+        /// Orders past the maximum print time, left out of the counts; newOldOrder is set when one
+        /// appears and cleared once a view has gone to every screen.
+        /// </summary>
+        private readonly HashSet<Guid> oldOrderIds = new HashSet<Guid>();
+        private bool newOldOrder;
+
+        /// <summary>
+        /// Orders a screen dropped; the till's changes to them are ignored until it removes them.
+        /// </summary>
+        private readonly HashSet<Guid> droppedOrderIds = new HashSet<Guid>();
+        private bool ordersLoaded;
+        private string kitchenOrdersError;
 
         public ZalbeTroService(IStorageService storageService,
             IProductsService productsService,
@@ -74,11 +105,23 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
             }
             dataService.HasErrorEvent += OnDataServiceError;
             productsService.GetNewProductsInfo += GetNewBraratroProductsInfo;
+            pluginDataService = new FrontPluginDataService(config.SpecialGrillSettings, config.PluginSettings.MaxPrintTime);
+            pluginDataService.KitchenOrdersErrorEvent += OnKitchenOrdersError;
+            productDistributor = new ProductDistributor(dataSynchronizer, log, GetTileKind, config.GarbageCollector.TimespanWhenRecordObsolete);
 
             tcpServer = new BrarovoTcpServer(config.PluginSettings.TcpPortNumber, LogManager.GetLogger(nameof(ZalbeTroService)));
             tcpServer.MessageReceived += OnMessageReceived;
             tcpServer.Start();
             log.Info($"ZalbeTroService (module {moduleId}) is listening for screens on port {config.PluginSettings.TcpPortNumber}.");
+
+            kitchenOrdersSubscription = PluginContext.Notifications.KitchenOrderChanged.Subscribe(OnKitchenOrderChanged);
+            scheduler.AddTasks(ClearOldOrders, ClearOldOrdersIntervalSeconds, true);
+            scheduler.AddTasks(SyncOrders, RefreshOrdersIntervalSeconds);
+            scheduler.Start(schedulerCancellation);
+            if (config.PluginSettings.DebugSpecialGrillEnabled)
+            {
+                debugSpecialGrillHelper = new DebugSpecialGrillHelper(OnDebugOrder, log);
+            }
 
             productsService.StartGetData();
         }
@@ -86,7 +129,7 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
         /// <inheritdoc />
         public void UpdateViewModel()
         {
-            tcpServer.SendToAll(CreateViewMessage());
+            tcpServer.SendToAll(CreateViewMessage(true));
         }
 
         /// <inheritdoc />
@@ -100,13 +143,14 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
 
         /// <summary>
         /// A new answer replaces the meat types and clears the error; the stored copy is shown
-        /// with a warning.
+        /// with a warning. The orders are read again by the new answer.
         /// </summary>
         public void GetNewBraratroProductsInfo(object sender, BraratroProductsResponse newBraratroProductsResponse)
         {
             lock (locker)
             {
                 braratroProductsResponse = newBraratroProductsResponse;
+                pluginDataService.ProductsChanged(sender, newBraratroProductsResponse);
                 lastError = null;
                 if (newBraratroProductsResponse.IsStoredCopy)
                 {
@@ -119,7 +163,253 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
             }
 
             log.Info($"ZalbeTroService: {newBraratroProductsResponse.MeatTypes.Count} meat types{(newBraratroProductsResponse.IsStoredCopy ? " from the stored copy" : string.Empty)}.");
+            SyncOrders();
+        }
+
+        /// <summary>
+        /// Reads the till's orders: old ones are set apart, the others added or updated. The first
+        /// time, the prepared units kept in the till come back and records of served orders go.
+        /// </summary>
+        private void SyncOrders()
+        {
+            lock (locker)
+            {
+                if (braratroProductsResponse == null || isStopped)
+                {
+                    return;
+                }
+
+                var now = DateTime.Now;
+                foreach (var kitchenOrder in PluginContext.Operations.GetKitchenOrders())
+                {
+                    if (!droppedOrderIds.Contains(kitchenOrder.Id) && pluginDataService.IsOrderOldByMaxPrintTimeForCurrentTime(kitchenOrder, now))
+                    {
+                        AddOldOrder(kitchenOrder.Id);
+                    }
+                }
+
+                var orders = pluginDataService.GetActualOrders(out var parsedWithoutErrors);
+                if (parsedWithoutErrors)
+                {
+                    kitchenOrdersError = null;
+                }
+                foreach (var order in orders.Where(o => !oldOrderIds.Contains(o.Id) && !droppedOrderIds.Contains(o.Id)))
+                {
+                    AddOrUpdateOrder(order);
+                }
+
+                if (!ordersLoaded)
+                {
+                    ordersLoaded = true;
+                    var stored = dataSynchronizer.ReadProductsStatus();
+                    if (stored == null)
+                    {
+                        log.Error($"ZalbeTroService: prepared units not read: {dataSynchronizer.LastError}");
+                    }
+                    productDistributor.RestoreState(stored, pluginDataService.GetDeletedOrServedOrders());
+                }
+            }
+
             UpdateViewModel();
+        }
+
+        /// <summary>
+        /// A change from the till: served or removed orders leave, old ones are set apart, others
+        /// are added or updated. Before the first read of the orders there is nothing to change.
+        /// </summary>
+        private void OnKitchenOrderChanged(EntityChangedEventArgs<IKitchenOrder> e)
+        {
+            lock (locker)
+            {
+                if (!ordersLoaded || isStopped)
+                {
+                    return;
+                }
+
+                var order = pluginDataService.ToOrder(e);
+                if (order == null)
+                {
+                    // reported through KitchenOrdersErrorEvent
+                }
+                else if (order.IsServed)
+                {
+                    oldOrderIds.Remove(order.Id);
+                    droppedOrderIds.Remove(order.Id);
+                    productDistributor.UpdateOrder(order);
+                }
+                else if (droppedOrderIds.Contains(order.Id))
+                {
+                    return;
+                }
+                else if (pluginDataService.IsOrderOldByMaxPrintTimeForCurrentTime(e.Entity, DateTime.Now))
+                {
+                    AddOldOrder(order.Id);
+                }
+                else
+                {
+                    AddOrUpdateOrder(order);
+                }
+            }
+
+            UpdateViewModel();
+        }
+
+        /// <summary>
+        /// The debug generator's orders take the till's path: new ones are added, the others updated.
+        /// </summary>
+        private void OnDebugOrder(Order order, bool isNew)
+        {
+            lock (locker)
+            {
+                if (isNew)
+                {
+                    productDistributor.AddOrder(order, DateTime.Now);
+                }
+                else
+                {
+                    productDistributor.UpdateOrder(order);
+                }
+            }
+
+            log.Info($"ZalbeTroService: debug order {order.Id} {(isNew ? "added" : "updated")}.");
+            UpdateViewModel();
+        }
+
+        private void AddOrUpdateOrder(Order order)
+        {
+            if (productDistributor.Orders.Any(o => o.Id == order.Id))
+            {
+                productDistributor.UpdateOrder(order);
+            }
+            else
+            {
+                productDistributor.AddOrder(order, DateTime.Now);
+            }
+        }
+
+        private void AddOldOrder(Guid orderId)
+        {
+            if (oldOrderIds.Add(orderId))
+            {
+                newOldOrder = true;
+                productDistributor.Orders.RemoveAll(o => o.Id == orderId);
+                log.Warn($"ZalbeTroService: order {orderId} was printed more than {config.PluginSettings.MaxPrintTime} ago and is left out of the counts.");
+            }
+        }
+
+        private void OnKitchenOrdersError(object sender, string message)
+        {
+            lock (locker)
+            {
+                kitchenOrdersError = message;
+            }
+            log.Warn($"ZalbeTroService: {message}");
+        }
+
+        private void ClearOldOrders()
+        {
+            lock (locker)
+            {
+                productDistributor.ClearOldOrders(DateTime.Now);
+            }
+        }
+
+        /// <summary>
+        /// "Bump &lt;id&gt; &lt;true|false&gt;" and "BumpByNumber &lt;id&gt; &lt;true|false&gt;": one unit of
+        /// the tile with that id marked prepared; true names a special grill item. An empty or unknown
+        /// id marks nothing.
+        /// </summary>
+        private void Bump(string message)
+        {
+            var parts = message.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length < 2 || !Guid.TryParse(parts[1], out var id))
+            {
+                log.Warn($"ZalbeTroService: bump without a product id: \"{message}\".");
+                return;
+            }
+
+            var isSpecialGrill = parts.Length > 2 && bool.TryParse(parts[2], out var special) && special;
+            int marked;
+            lock (locker)
+            {
+                var target = isSpecialGrill
+                    ? productDistributor.GetBaseProductsNotPreparedYet().FirstOrDefault(p => GetTileKind(p) != SpecialGrillKind.None && GetSpecialGrillId(p.Id, GetTileKind(p)) == id)
+                    : new BaseProduct { Id = id };
+                marked = target == null ? 0 : productDistributor.IncrementPreparedProduct(new BaseProduct { Id = target.Id, Amount = 1, SpecialGrillInfos = target.SpecialGrillInfos });
+            }
+
+            if (marked == 0)
+            {
+                log.Info($"ZalbeTroService: nothing to mark prepared for {id} ({(isSpecialGrill ? "special grill" : "plain")}).");
+                return;
+            }
+            UpdateViewModel();
+        }
+
+        /// <summary>
+        /// Every order is dropped with its records; the till's later changes to those orders are
+        /// ignored until it removes them.
+        /// </summary>
+        private void DropOrders()
+        {
+            int dropped;
+            lock (locker)
+            {
+                dropped = productDistributor.Orders.Count;
+                droppedOrderIds.UnionWith(productDistributor.Orders.Select(o => o.Id));
+                productDistributor.Orders = new List<Order>();
+                if (!dataSynchronizer.DeleteAll())
+                {
+                    log.Error($"ZalbeTroService: records not deleted: {dataSynchronizer.LastError}");
+                }
+            }
+
+            log.Info($"ZalbeTroService: {dropped} orders dropped by a screen.");
+            UpdateViewModel();
+        }
+
+        /// <summary>
+        /// Every unit on the grills' tiles is marked prepared, as if each tile were bumped down to 0;
+        /// the orders stay, so what they get later shows again.
+        /// </summary>
+        private void DropGrills()
+        {
+            lock (locker)
+            {
+                foreach (var product in productDistributor.GetBaseProductsNotPreparedYet())
+                {
+                    productDistributor.IncrementPreparedProduct(product);
+                }
+            }
+
+            log.Info("ZalbeTroService: grills dropped by a screen.");
+            UpdateViewModel();
+        }
+
+        /// <summary>
+        /// The special grill kind whose tile shows this unit (MeatTypeHelper's rules for its meat
+        /// type and modifiers), or None for the plain tile of its meat type.
+        /// </summary>
+        private SpecialGrillKind GetTileKind(BaseProduct product)
+        {
+            var meatType = braratroProductsResponse?.MeatTypes.FirstOrDefault(m => m.Id == product.Id);
+            if (meatType == null)
+            {
+                return SpecialGrillKind.None;
+            }
+
+            var ratio = MeatTypeHelper.GetRatio(meatType, config.SpecialGrillSettings);
+            return MeatTypeHelper.CanDisplay(ratio, product.SpecialGrillInfos, config.SpecialGrillSettings)
+                ? MeatTypeHelper.GetFullKindForModifiers(product.SpecialGrillInfos)
+                : SpecialGrillKind.None;
+        }
+
+        /// <summary>
+        /// The same id for the same meat type and kind every time, so that a bump finds its tile.
+        /// </summary>
+        private static Guid GetSpecialGrillId(Guid meatTypeId, SpecialGrillKind kind)
+        {
+            return new Guid(MD5.HashData(Encoding.UTF8.GetBytes($"{meatTypeId}:{kind}")));
         }
 
         /// <summary>
@@ -145,11 +435,23 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
             var command = e.Message.Split(' ', 2)[0];
             if (command == ActionType.RenewLightningView.ToString())
             {
-                tcpServer.SendMessage(e.ClientId, CreateViewMessage());
+                tcpServer.SendMessage(e.ClientId, CreateViewMessage(false));
             }
             else if (command == TerminalLoadingStatusMessage)
             {
                 AddTerminalLoadingStatusFromMessage(e.Message);
+            }
+            else if (command == ActionType.BumpByNumber.ToString() || command == Constants.IdOperations.Bump.ToString())
+            {
+                Bump(e.Message);
+            }
+            else if (command == Constants.IdOperations.DropOrders.ToString())
+            {
+                DropOrders();
+            }
+            else if (command == ActionType.LightningViewDropGrils.ToString())
+            {
+                DropGrills();
             }
             else
             {
@@ -157,12 +459,16 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
             }
         }
 
-        private string CreateViewMessage()
+        private string CreateViewMessage(bool toEveryScreen)
         {
-            return XmlSerializerHelper.Serialize(CreateView());
+            return XmlSerializerHelper.Serialize(CreateView(toEveryScreen));
         }
 
-        private BurgerMonitorView CreateView()
+        /// <summary>
+        /// The old-orders error goes to every screen once when a new old order appears, and to a
+        /// screen that asks for the view while there are old orders.
+        /// </summary>
+        private BurgerMonitorView CreateView(bool toEveryScreen)
         {
             lock (locker)
             {
@@ -183,28 +489,67 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
                     return view;
                 }
 
-                view.BaseProducts = CreatePlainGrills();
-                if (braratroProductsResponse.IsStoredCopy)
+                var notPreparedYet = productDistributor.GetBaseProductsNotPreparedYet();
+                view.BaseProducts = CreatePlainGrills(notPreparedYet);
+                view.BaseProducts.AddRange(CreateSpecialGrills(notPreparedYet));
+                var warnings = new[] { braratroProductsResponse.IsStoredCopy ? errorParser.GetInternalErrorText("BraratroStoredCopy") : null, kitchenOrdersError }
+                    .Where(w => w != null)
+                    .ToList();
+                if (warnings.Count > 0)
                 {
                     view.ShowWarning = true;
-                    view.WarningMessage = errorParser.GetInternalErrorText("BraratroStoredCopy");
+                    view.WarningMessage = string.Join(" ", warnings);
+                }
+
+                if (toEveryScreen ? newOldOrder : oldOrderIds.Count > 0)
+                {
+                    view.ErrorThatCanBeClose = new ErrorThatCanBeClose { IsErrorExists = true, IsOldOrdersError = true };
+                }
+                if (toEveryScreen)
+                {
+                    newOldOrder = false;
                 }
                 return view;
             }
         }
 
         /// <summary>
-        /// One tile per meat type, in the order braratro gives them.
+        /// One tile per meat type, in the order braratro gives them, with the units not prepared yet
+        /// that no special grill tile shows.
         /// </summary>
-        private List<BurgerMonitorProduct> CreatePlainGrills()
+        private List<BurgerMonitorProduct> CreatePlainGrills(List<BaseProduct> notPreparedYet)
         {
             return braratroProductsResponse.MeatTypes.Select((meatType, index) => new BurgerMonitorProduct
             {
                 Id = meatType.Id,
                 Name = meatType.Name,
                 SortIndex = index,
-                Amount = 0
+                Amount = notPreparedYet.Where(p => p.Id == meatType.Id && GetTileKind(p) == SpecialGrillKind.None).Sum(p => p.Amount)
             }).ToList();
+        }
+
+        /// <summary>
+        /// One tile per meat type and special grill kind with units not prepared yet, in the meat
+        /// types' order, with the modifiers of its first unit.
+        /// </summary>
+        private List<BurgerMonitorProduct> CreateSpecialGrills(List<BaseProduct> notPreparedYet)
+        {
+            var meatTypes = braratroProductsResponse.MeatTypes;
+            return notPreparedYet
+                .GroupBy(p => (p.Id, Kind: GetTileKind(p)))
+                .Where(g => g.Key.Kind != SpecialGrillKind.None)
+                .OrderBy(g => meatTypes.FindIndex(m => m.Id == g.Key.Id))
+                .ThenBy(g => g.Key.Kind)
+                .Select((g, index) => new BurgerMonitorProduct
+                {
+                    Id = GetSpecialGrillId(g.Key.Id, g.Key.Kind),
+                    Name = meatTypes.First(m => m.Id == g.Key.Id).Name,
+                    Amount = g.Sum(p => p.Amount),
+                    SortIndex = index,
+                    HasSpecialGrill = true,
+                    SpecialGrillInfos = g.First().SpecialGrillInfos.Select(i => new BurgerMonitorModifier { Name = i.Name, Present = i.Present }).ToList()
+                })
+                .ToList();
         }
 
         private void SetComponentStatus(ComponentDefinitionStateId id, Status status, params string[] messages)
@@ -263,6 +608,11 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
                 isStopped = true;
             }
 
+            schedulerCancellation.Cancel();
+            kitchenOrdersSubscription.Dispose();
+            debugSpecialGrillHelper?.Dispose();
+            pluginDataService.KitchenOrdersErrorEvent -= OnKitchenOrdersError;
+            pluginDataService.Dispose();
             productsService.GetNewProductsInfo -= GetNewBraratroProductsInfo;
             dataService.HasErrorEvent -= OnDataServiceError;
             dataService.StopService();
