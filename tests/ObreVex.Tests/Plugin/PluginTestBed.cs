@@ -49,7 +49,11 @@ namespace ObreVex.Tests.Plugin
         public const string ProductsJson = "{\"MeatTypes\":[" +
             "{\"Id\":\"0aea9e06-5fe5-4d87-a3de-e0bd24a99316\",\"Name\":\"10:1\"}," +
             "{\"Id\":\"203e42e6-7a9c-4d7b-8a73-9a3bab2feb8d\",\"Name\":\"4:1\"}," +
-            "{\"Id\":\"9ca8c430-b18f-46e6-a942-7894e14cb778\",\"Name\":\"3:1\"}]}";
+            "{\"Id\":\"9ca8c430-b18f-46e6-a942-7894e14cb778\",\"Name\":\"3:1\"}],\"Products\":[" +
+            "{\"Id\":\"00000000-0000-0000-0000-000000000001\",\"BaseProducts\":[{\"Id\":\"0aea9e06-5fe5-4d87-a3de-e0bd24a99316\",\"Amount\":1}]}," +
+            "{\"Id\":\"00000000-0000-0000-0000-000000000002\",\"BaseProducts\":[{\"Id\":\"0aea9e06-5fe5-4d87-a3de-e0bd24a99316\",\"Amount\":2}]}," +
+            "{\"Id\":\"00000000-0000-0000-0000-000000000003\",\"BaseProducts\":[{\"Id\":\"203e42e6-7a9c-4d7b-8a73-9a3bab2feb8d\",\"Amount\":1}]}," +
+            "{\"Id\":\"00000000-0000-0000-0000-000000000004\",\"BaseProducts\":[{\"Id\":\"9ca8c430-b18f-46e6-a942-7894e14cb778\",\"Amount\":1}]}]}";
 
         public readonly ZalbeTroServiceConfig Config = new ZalbeTroServiceConfig();
         public readonly TestLog Log = TestLog.Init();
@@ -78,6 +82,7 @@ namespace ObreVex.Tests.Plugin
 
         public void Start()
         {
+            productsService?.Dispose();
             var exceptionSettings = Config.ExceptionSettings;
             var errorParser = new ErrorParser(exceptionSettings);
             var eventViewerHelper = new EventViewerHelper(null, "Application", "Application", false);
@@ -173,6 +178,8 @@ namespace ObreVex.Tests.Plugin
             Assert.Fail("No such view reached the screen");
             return null;
         }
+
+        public void Send(string message) => client.SendMessage(message);
 
         public void Dispose()
         {
