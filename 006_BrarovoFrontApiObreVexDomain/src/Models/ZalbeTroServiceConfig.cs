@@ -79,6 +79,11 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Models
         public bool UhcDataExchangeEnabled { get; set; }
 
         /// <summary>
+        /// Номер UDP порта (на 127.0.0.1), на который плагин UHC шлет изменения продуктов; 0 - любой свободный
+        /// </summary>
+        public int UhcUdpPortNumber { get; set; }
+
+        /// <summary>
         /// Заказ, последняя позиция которого напечатана раньше этого срока, не считается и вызывает ошибку старых заказов
         /// </summary>
         public TimeSpan MaxPrintTime { get; set; } = TimeSpan.FromHours(1);
