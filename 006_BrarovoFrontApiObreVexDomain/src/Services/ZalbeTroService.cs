@@ -20,6 +20,7 @@ using Brarovo.Front.Api.ObreVex.Domain.Contracts;
 using Brarovo.Front.Api.ObreVex.Domain.Helpers;
 using Brarovo.Front.Api.ObreVex.Domain.Models;
 using Brarovo.MessageChannel.Tcp.Server;
+using Brarovo.Synchronizer;
 
 namespace Brarovo.Front.Api.ObreVex.Domain.Services
 {
@@ -52,6 +53,8 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
         private readonly CancellationTokenSource schedulerCancellation = new CancellationTokenSource();
         private readonly IDisposable kitchenOrdersSubscription;
         private readonly DebugSpecialGrillHelper debugSpecialGrillHelper;
+        private readonly UdpDataSyncManager pluginsSynchronizer;
+        private readonly UhcUdpConsumer uhcUdpConsumer;
 
         /// <summary>
         /// Guards the state the view is built from.
@@ -114,6 +117,11 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
             tcpServer.Start();
             log.Info($"ZalbeTroService (module {moduleId}) is listening for screens on port {config.PluginSettings.TcpPortNumber}.");
 
+            pluginsSynchronizer = new UdpDataSyncManager(config.PluginSettings.UhcUdpPortNumber, LogManager.GetLogger(nameof(UdpDataSyncManager)));
+            uhcUdpConsumer = new UhcUdpConsumer(pluginsSynchronizer, uhcDiffsService, config, log);
+            uhcUdpConsumer.ConsumeProductAddedEvent += UhcProductBalancing;
+            pluginsSynchronizer.Start();
+
             kitchenOrdersSubscription = PluginContext.Notifications.KitchenOrderChanged.Subscribe(OnKitchenOrderChanged);
             scheduler.AddTasks(ClearOldOrders, ClearOldOrdersIntervalSeconds, true);
             scheduler.AddTasks(SyncOrders, RefreshOrdersIntervalSeconds);
@@ -132,11 +140,31 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
             tcpServer.SendToAll(CreateViewMessage(true));
         }
 
-        /// <inheritdoc />
+        /// <summary>
+        /// The fake order's amounts (units the UHC plug-in reports made) are marked prepared on the
+        /// plain tiles of their meat types, oldest order first, then zeroed so that later diffs add
+        /// from zero; what no order needs, and an amount below zero, is not kept.
+        /// </summary>
         public void UhcProductBalancing()
         {
             if (config.PluginSettings.UhcDataExchangeEnabled)
             {
+                lock (locker)
+                {
+                    var fakeOrder = uhcDiffsService.GetFakeOrder();
+                    if (fakeOrder == null)
+                    {
+                        return;
+                    }
+
+                    foreach (var product in fakeOrder.PreparedBaseProducts.Where(p => p.Amount > 0))
+                    {
+                        var marked = productDistributor.IncrementPreparedProduct(new BaseProduct { Id = product.Id, Amount = product.Amount });
+                        log.Info($"ZalbeTroService: UHC gave {product.Amount} unit(s) of base product {product.Id}, {marked} marked prepared.");
+                    }
+                    uhcDiffsService.ResetFakeOrder();
+                }
+
                 UpdateViewModel();
             }
         }
@@ -608,6 +636,9 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
                 isStopped = true;
             }
 
+            uhcUdpConsumer.ConsumeProductAddedEvent -= UhcProductBalancing;
+            uhcUdpConsumer.Dispose();
+            pluginsSynchronizer.Dispose();
             schedulerCancellation.Cancel();
             kitchenOrdersSubscription.Dispose();
             debugSpecialGrillHelper?.Dispose();
