@@ -37,13 +37,11 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
         private const int RefreshOrdersIntervalSeconds = 30;
         private const int ClearOldOrdersIntervalSeconds = 3600;
 
-        private readonly IStorageService storageService;
         private readonly IProductsService productsService;
         private readonly UhcDiffsService uhcDiffsService;
         private readonly IZalbeTroDataService dataService;
         private readonly ILog log;
         private readonly ZalbeTroServiceConfig config;
-        private readonly IEventViewerHelper eventViewerHelper;
         private readonly IErrorParser errorParser;
         private readonly BrarovoTcpServer tcpServer;
         private readonly IiikoPluginDataService pluginDataService;
@@ -90,13 +88,11 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
             IErrorParser errorParser,
             int moduleId)
         {
-            this.storageService = storageService;
             this.productsService = productsService;
             this.uhcDiffsService = uhcDiffsService;
             this.dataService = dataService;
             this.log = log;
             this.config = config;
-            this.eventViewerHelper = eventViewerHelper;
             this.errorParser = errorParser;
 
             SetComponentStatus(ComponentDefinitionStateId.PluginSettings, Status.Success);
