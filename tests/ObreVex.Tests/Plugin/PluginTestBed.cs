@@ -145,7 +145,7 @@ namespace ObreVex.Tests.Plugin
 
         public Screen(int port)
         {
-            client = new BrarovoTcpClientConnector(new List<ServerInfo> { new ServerInfo("127.0.0", "1", 0) }, port, 1000, 0, null);
+            client = new BrarovoTcpClientConnector(new List<ServerInfo> { new ServerInfo("127.0.0", "1", 0) }, port, 1000, 4, null);
             client.ServerConnectedEvent += (s, e) => client.SendMessage("RenewLightningView");
             client.ServerDisconnectedEvent += (s, e) => Disconnected.Set();
             client.MessageReceivedEvent += (s, e) =>

@@ -48,7 +48,7 @@ public sealed class ScreenRun : IDisposable
         screen = WriteSettings(root =>
         {
             root.Element("Server").Element("TcpPortNumber").Value = port.ToString();
-            root.Element("Server").Element("ConnectionTimeout").Value = "100";
+            root.Element("Server").Element("ConnectionTimeout").Value = "1000";
             root.Element("FrontSettings").Element("OldOrdersMessageTimeout").Value = "2";
             edit?.Invoke(root);
         });
