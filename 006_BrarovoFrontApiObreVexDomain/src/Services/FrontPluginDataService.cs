@@ -31,8 +31,8 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
 
         /// <summary>
         /// A dish per item; an item whose product holds no base product gets a dish without them.
-        /// Each base product carries the item's modifiers whose article number is a special grill's
-        /// (Present false when the modifier was removed). A removed order, or one whose items are all
+        /// Each base product carries the item's modifiers whose article number is a special grill's and
+        /// that were taken off (Present false: deleted or at amount 0). A removed order, or one whose items are all
         /// served or deleted, comes back with IsServed. Null when the order cannot be read; the reason
         /// goes to KitchenOrdersErrorEvent.
         /// </summary>
@@ -56,7 +56,7 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
                             Present = !m.Deleted && m.Amount > 0,
                             Kind = MeatTypeHelper.ParseSpecialGrillKind(m.Product.Number, specialGrillSettings)
                         })
-                        .Where(i => i.Kind != SpecialGrillKind.None)
+                        .Where(i => i.Kind != SpecialGrillKind.None && !i.Present)
                         .ToList();
                     order.Dishes.Add(new Dish
                     {

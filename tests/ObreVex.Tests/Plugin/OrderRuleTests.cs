@@ -172,7 +172,8 @@ namespace ObreVex.Tests.Plugin
 
             var unit = order.Dishes.Single().BaseProducts.Single();
             Assert.Equal(4, unit.Amount);
-            Assert.Equal(new[] { "00101 False", "salt True" }, unit.SpecialGrillInfos.Select(i => $"{i.Name} {i.Present}"));
+            Assert.Equal(new[] { "00101 False" }, unit.SpecialGrillInfos.Select(i => $"{i.Name} {i.Present}"));
+            Assert.Equal(SpecialGrillKind.WithoutOnion, MeatTypeHelper.GetFullKindForModifiers(unit.SpecialGrillInfos));
             Assert.False(order.IsServed);
             Assert.True(removed.IsServed);
             Assert.False(service.IsOrderOldByMaxPrintTimeForCurrentTime(kitchenOrder, item.PrintTime.Value.AddMinutes(59)));
