@@ -30,8 +30,8 @@ public class BrarovoTcpClientConnector : ITcpClient
 
     /// <summary>
     /// connectionTimeout is in milliseconds: the limit of one connect and the pause after a failed
-    /// attempt. One attempt plus reconnectAttempts retries are made; a negative value retries
-    /// without end.
+    /// attempt. One attempt plus reconnectAttempts retries are made; a negative value makes no
+    /// retries.
     /// </summary>
     public BrarovoTcpClientConnector(List<ServerInfo> servers, int port, int connectionTimeout, int reconnectAttempts, ILogger logger)
     {
@@ -140,7 +140,7 @@ public class BrarovoTcpClientConnector : ITcpClient
     /// </summary>
     private (TcpClient, string) Connect(CancellationToken token)
     {
-        for (var attempt = 1; reconnectAttempts < 0 || attempt <= reconnectAttempts + 1; attempt++)
+        for (var attempt = 1; attempt <= Math.Max(reconnectAttempts, 0) + 1; attempt++)
         {
             Exception failure = null;
             foreach (var server in servers)
