@@ -9,7 +9,7 @@ using Xunit;
 namespace ObreVex.Tests.Plugin
 {
     /// <summary>
-    /// Kitchen orders from the till stand-in reach a screen connected to ZalbeTroService as counts.
+    /// Kitchen orders from the till stand-in reach a screen connected to the plug-in as counts.
     /// </summary>
     [Collection("Plugin")]
     public class OrderJobTests
@@ -23,19 +23,10 @@ namespace ObreVex.Tests.Plugin
         internal static FrontOperations Till => (FrontOperations)PluginContext.Operations;
 
         /// <summary>
-        /// 10:1 shows without onion and without salt, 3:1 without salt; "00101" is onion, "00102" salt.
+        /// The shipped settings: 10:1 shows without onion and without salt, 3:1 and 4:1 without salt;
+        /// "00101" is onion, "00102" salt.
         /// </summary>
-        internal static PluginTestBed Bed()
-        {
-            var bed = new PluginTestBed(braratroUp: true);
-            bed.Config.SpecialGrillSettings = new SpecialGrillSettings
-            {
-                Meat10x1 = new SpecialGrillMeat { MeatTypeName = "10:1", DisplayMeatWithoutOnion = true, DisplayMeatWithoutSalt = true },
-                Meat3x1 = new SpecialGrillMeat { MeatTypeName = "3:1", DisplayMeatWithoutSalt = true },
-                ProductNumbers = new SpecialGrillProductNumbers { Onion = "00101", Salt = "00102" }
-            };
-            return bed;
-        }
+        internal static PluginTestBed Bed() => new PluginTestBed(braratroUp: true);
 
         internal static KitchenOrder Order(int number, params KitchenOrderItem[] items) =>
             new KitchenOrder { Id = Guid.NewGuid(), Number = number, Items = items.ToList() };
@@ -112,7 +103,6 @@ namespace ObreVex.Tests.Plugin
                 screen.WaitFor(v => Plain(v) == "1 0 0");
             }
 
-            bed.Service.Dispose();
             bed.Start();
             using var again = bed.ConnectScreen();
 
@@ -162,7 +152,7 @@ namespace ObreVex.Tests.Plugin
             var bumped = screen.WaitFor(v => Special(v)[0].Amount == 1);
 
             Assert.Equal("0 0 1", Plain(view));
-            Assert.Equal(new[] { "10:1 2", "10:1 1", "3:1 1" }, special.Select(p => $"{p.Name} {p.Amount}"));
+            Assert.Equal(new[] { "Говядина 10:1 2", "Говядина 10:1 1", "Говядина 3:1 1" }, special.Select(p => $"{p.Name} {p.Amount}"));
             Assert.Equal(new[] { 0, 1, 2 }, special.Select(p => p.SortIndex));
             Assert.Equal(new[] { "00101", "00102" }, special[1].SpecialGrillInfos.Select(m => m.Name));
             Assert.All(special.SelectMany(p => p.SpecialGrillInfos), m => Assert.False(m.Present));
@@ -213,7 +203,7 @@ namespace ObreVex.Tests.Plugin
         public void DebugOrders_TakeTheTillsPath_WhenTheSettingIsOn()
         {
             using var bed = Bed();
-            bed.Config.PluginSettings.DebugSpecialGrillEnabled = true;
+            bed.Set("PluginSettings/DebugSpecialGrillEnabled", true);
             bed.Start();
             using var screen = bed.ConnectScreen();
 

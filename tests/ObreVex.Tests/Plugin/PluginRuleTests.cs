@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Brarovo.Front.Api.ObreVex.Common.Helpers;
 using Brarovo.Front.Api.ObreVex.Common.Models;
@@ -35,16 +36,17 @@ namespace ObreVex.Tests.Plugin
         [Fact]
         public async Task BraratroWebDataService_StopServiceEndsTheRetriesUnderWay()
         {
-            using var bed = new PluginTestBed(braratroUp: false);
-            var service = new BraratroWebDataService(bed.Storage, new ErrorParser(new ExceptionSettings()), "BB1", 3, 60000, null)
+            var path = Path.Combine(Path.GetTempPath(), $"obrevex-{Guid.NewGuid()}.db");
+            using var storage = new StorageService(path, TimeSpan.FromDays(1));
+            var service = new BraratroWebDataService(storage, new ErrorParser(new ExceptionSettings()), "BB1", 3, 60000, null)
             {
-                BraratroInfraUrl = bed.Config.PluginSettings.BraratroInfraUrl
+                BraratroInfraUrl = $"http://127.0.0.1:{PluginTestBed.FreePort()}/"
             };
             var errors = 0;
             service.HasErrorEvent += e => errors++;
-            var watch = Stopwatch.StartNew();
             var request = Task.Run(() => service.GetMeatTypes(out _, true, true, true));
-            await Task.Delay(500);
+            Assert.True(SpinWait.SpinUntil(() => errors == 1, 10000));
+            var watch = Stopwatch.StartNew();
 
             service.StopService();
 
@@ -58,10 +60,12 @@ namespace ObreVex.Tests.Plugin
         {
             using var bed = new PluginTestBed(braratroUp: true);
             bed.Start();
+            using var screen = bed.ConnectScreen();
+            screen.WaitFor(v => true);
 
-            bed.Service.AddTerminalLoadingStatusFromMessage("TerminalLoadingStatus <PluginStatus");
+            screen.Send("TerminalLoadingStatus <PluginStatus");
 
-            Assert.Contains(bed.Log.Lines, l => l.Contains("terminal loading status not read"));
+            Assert.True(SpinWait.SpinUntil(() => bed.Log.Lines.Any(l => l.Contains("terminal loading status not read")), 10000));
         }
     }
 }

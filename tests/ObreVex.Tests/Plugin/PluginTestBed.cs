@@ -2,17 +2,17 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Brarovo.Common.Helpers;
 using Brarovo.Front.Api;
-using Brarovo.Front.Api.ObreVex.Common.Helpers;
+using Brarovo.Front.Api.ObreVex;
 using Brarovo.Front.Api.ObreVex.Common.Models;
-using Brarovo.Front.Api.ObreVex.Domain.Models;
-using Brarovo.Front.Api.ObreVex.Domain.Services;
 using Brarovo.MessageChannel.Tcp.Client.Client;
 using Brarovo.MessageChannel.Tcp.Client.Contracts;
 using Xunit;
@@ -20,17 +20,17 @@ using Xunit;
 namespace ObreVex.Tests.Plugin
 {
     /// <summary>
-    /// Sets PluginContext up as the till does, with a log the tests can read.
+    /// Sets PluginContext up as the till does, with a log the tests can read (shutdowns too).
     /// </summary>
     internal sealed class TestLog : ILog
     {
         public readonly ConcurrentQueue<string> Lines = new ConcurrentQueue<string>();
 
-        public static TestLog Init(Action<string> shutdown = null)
+        public static TestLog Init()
         {
             var log = new TestLog();
             var operations = new FrontOperations();
-            PluginContext.Initialize(log, operations, operations, shutdown);
+            PluginContext.Initialize(log, operations, operations, reason => log.Info("Shutdown: " + reason));
             return log;
         }
 
@@ -41,59 +41,65 @@ namespace ObreVex.Tests.Plugin
     }
 
     /// <summary>
-    /// ZalbeTroService joined as ObreVexPlugin joins it, on free ports, with its own storage file and
-    /// a braratro that answers ProductsJson (or none at all).
+    /// The till's part, as FrontHost does it: PluginContext, braratro's status Alive, and
+    /// Par/SettingsBB.xml beside the plug-in with free ports, its own storage file and a braratro
+    /// that answers ProductsJson (or none at all); then ObreVexPlugin.
     /// </summary>
     internal sealed class PluginTestBed : IDisposable
     {
         public const string ProductsJson = "{\"MeatTypes\":[" +
-            "{\"Id\":\"0aea9e06-5fe5-4d87-a3de-e0bd24a99316\",\"Name\":\"10:1\"}," +
-            "{\"Id\":\"203e42e6-7a9c-4d7b-8a73-9a3bab2feb8d\",\"Name\":\"4:1\"}," +
-            "{\"Id\":\"9ca8c430-b18f-46e6-a942-7894e14cb778\",\"Name\":\"3:1\"}],\"Products\":[" +
+            "{\"Id\":\"0aea9e06-5fe5-4d87-a3de-e0bd24a99316\",\"Name\":\"Говядина 10:1\"}," +
+            "{\"Id\":\"203e42e6-7a9c-4d7b-8a73-9a3bab2feb8d\",\"Name\":\"Говядина 4:1\"}," +
+            "{\"Id\":\"9ca8c430-b18f-46e6-a942-7894e14cb778\",\"Name\":\"Говядина 3:1\"}],\"Products\":[" +
             "{\"Id\":\"00000000-0000-0000-0000-000000000001\",\"BaseProducts\":[{\"Id\":\"0aea9e06-5fe5-4d87-a3de-e0bd24a99316\",\"Amount\":1}]}," +
             "{\"Id\":\"00000000-0000-0000-0000-000000000002\",\"BaseProducts\":[{\"Id\":\"0aea9e06-5fe5-4d87-a3de-e0bd24a99316\",\"Amount\":2}]}," +
             "{\"Id\":\"00000000-0000-0000-0000-000000000003\",\"BaseProducts\":[{\"Id\":\"203e42e6-7a9c-4d7b-8a73-9a3bab2feb8d\",\"Amount\":1}]}," +
             "{\"Id\":\"00000000-0000-0000-0000-000000000004\",\"BaseProducts\":[{\"Id\":\"9ca8c430-b18f-46e6-a942-7894e14cb778\",\"Amount\":1}]}]}";
 
-        public readonly ZalbeTroServiceConfig Config = new ZalbeTroServiceConfig();
+        private static readonly string SettingsPath = Path.Combine(AppContext.BaseDirectory, "Par", "SettingsBB.xml");
+        private static readonly string ShippedSettings = File.ReadAllText(SettingsPath);
+
         public readonly TestLog Log = TestLog.Init();
-        public readonly StorageService Storage;
-        public ZalbeTroService Service;
+        public readonly XDocument Settings = XDocument.Parse(ShippedSettings);
+        public readonly string StoragePath = Path.Combine(Path.GetTempPath(), $"obrevex-{Guid.NewGuid()}.db");
+        public readonly string BraratroUrl = $"http://127.0.0.1:{FreePort()}/";
+        public readonly int Port = FreePort();
+        public readonly int UdpPort = FreePort();
+        public ObreVexPlugin Plugin;
         private readonly HttpListener braratro;
-        private ProductsService productsService;
 
         public PluginTestBed(bool braratroUp, int timeSleepWithException = 100)
         {
-            Config.StorageDbAbsolutePath = Path.Combine(Path.GetTempPath(), $"obrevex-{Guid.NewGuid()}.db");
-            Config.ExceptionSettings.MaxRetryGetDataFromBraratro = 2;
-            Config.ExceptionSettings.TimeSleepWithException = timeSleepWithException;
-            Config.BBSettings.TerminalCode = "BB1";
-            Config.PluginSettings.TcpPortNumber = FreePort();
-            Config.PluginSettings.BraratroInfraUrl = $"http://127.0.0.1:{FreePort()}/";
-            Storage = new StorageService(Config.StorageDbAbsolutePath, Config.GarbageCollector.TimespanWhenRecordObsolete);
+            Set("PluginSettings/TcpPortNumber", Port);
+            Set("PluginSettings/UhcUdpPortNumber", UdpPort);
+            Set("PluginSettings/BraratroInfraUrl", BraratroUrl);
+            Set("StorageDbAbsolutePath", StoragePath);
+            Set("ExceptionSettings/MaxRetryGetDataFromBraratro", 2);
+            Set("ExceptionSettings/TimeSleepWithException", timeSleepWithException);
+            ((FrontOperations)PluginContext.Operations).PublishExternalNotification("CloudApiConnectionStatus", "Alive");
             if (braratroUp)
             {
                 braratro = new HttpListener();
-                braratro.Prefixes.Add(Config.PluginSettings.BraratroInfraUrl);
+                braratro.Prefixes.Add(BraratroUrl);
                 braratro.Start();
                 Task.Run(AnswerProducts);
             }
         }
 
+        public void Set(string path, object value) =>
+            path.Split('/').Aggregate(Settings.Root, (element, name) => element.Element(name)).Value = value.ToString();
+
+        /// <summary>
+        /// Writes the settings and starts the plug-in anew.
+        /// </summary>
         public void Start()
         {
-            productsService?.Dispose();
-            var exceptionSettings = Config.ExceptionSettings;
-            var errorParser = new ErrorParser(exceptionSettings);
-            var eventViewerHelper = new EventViewerHelper(null, "Application", "Application", false);
-            var dataService = new BraratroWebDataService(Storage, errorParser, Config.BBSettings.TerminalCode,
-                exceptionSettings.MaxRetryGetDataFromBraratro, exceptionSettings.TimeSleepWithException, eventViewerHelper);
-            productsService = new ProductsService(dataService, exceptionSettings.MaxRetryGetDataFromBraratro, exceptionSettings.TimeSleepWithException);
-            Service = new ZalbeTroService(Storage, productsService, new UhcDiffsService(Storage, Log), dataService, Log,
-                Config, eventViewerHelper, errorParser, 1);
+            Plugin?.Dispose();
+            File.WriteAllText(SettingsPath, Settings.ToString());
+            Plugin = new ObreVexPlugin();
         }
 
-        public Screen ConnectScreen() => new Screen(Config.PluginSettings.TcpPortNumber);
+        public Screen ConnectScreen() => new Screen(Port);
 
         public static int FreePort()
         {
@@ -124,12 +130,10 @@ namespace ObreVex.Tests.Plugin
 
         public void Dispose()
         {
-            Service?.StopService();
-            Service?.Dispose();
-            Storage.Dispose();
-            productsService?.Dispose();
+            Plugin?.Dispose();
             braratro?.Close();
-            File.Delete(Config.StorageDbAbsolutePath);
+            File.WriteAllText(SettingsPath, ShippedSettings);
+            File.Delete(StoragePath);
         }
     }
 

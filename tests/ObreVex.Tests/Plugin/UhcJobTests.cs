@@ -20,8 +20,7 @@ namespace ObreVex.Tests.Plugin
         public void AUhcDiffDatagram_MarksUnitsPreparedOnItsTile_OncePerMessageGuid()
         {
             using var bed = Bed();
-            bed.Config.PluginSettings.UhcDataExchangeEnabled = true;
-            bed.Config.PluginSettings.UhcUdpPortNumber = PluginTestBed.FreePort();
+            bed.Set("PluginSettings/UhcDataExchangeEnabled", true);
             Till.AddOrUpdateKitchenOrder(Order(1, Item(Cheese, 5)));
             bed.Start();
             using var screen = bed.ConnectScreen();
@@ -51,7 +50,7 @@ namespace ObreVex.Tests.Plugin
             };
             var package = new Package { SenderName = "UhcPlugin:ZalbeTroMessagingService", DataType = DataType.JsonObject, Data = JsonSerializerHelper.Serialize(command) };
             var datagram = Encoding.UTF8.GetBytes(JsonSerializerHelper.Serialize(package));
-            udp.Send(datagram, datagram.Length, "127.0.0.1", bed.Config.PluginSettings.UhcUdpPortNumber);
+            udp.Send(datagram, datagram.Length, "127.0.0.1", bed.UdpPort);
         }
     }
 }
