@@ -2,7 +2,6 @@ namespace LightningFront.CommonV2.Enums
 {
     public enum InputType
     {
-        None,
         GraphicClosing,
         Bump,
         Key,

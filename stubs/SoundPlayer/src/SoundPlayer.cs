@@ -1,13 +1,11 @@
-// Stand-in for System.Media.SoundPlayer (Windows only; there is no sound device here): loads the
-// sound file into memory and records each play instead of sending it to a device.
+// Stand-in for System.Media.SoundPlayer (Windows only; there is no sound device here): reads the
+// sound file and records each play instead of sending it to a device.
 using System.IO;
 
 namespace System.Media;
 
 public class SoundPlayer : IDisposable
 {
-    private byte[] sound;
-
     public SoundPlayer(string soundLocation)
     {
         SoundLocation = soundLocation;
@@ -24,11 +22,9 @@ public class SoundPlayer : IDisposable
     /// </summary>
     public int PlayCount { get; private set; }
 
-    public bool IsPlaying { get; private set; }
-
     public void Load()
     {
-        sound = File.ReadAllBytes(SoundLocation);
+        File.ReadAllBytes(SoundLocation);
         IsLoadCompleted = true;
     }
 
@@ -40,17 +36,15 @@ public class SoundPlayer : IDisposable
         }
 
         PlayCount++;
-        IsPlaying = sound.Length > 0;
     }
 
     public void Stop()
     {
-        IsPlaying = false;
+        // nothing plays on a device to stop
     }
 
     public void Dispose()
     {
-        sound = null;
         IsLoadCompleted = false;
         Disposed?.Invoke(this, EventArgs.Empty);
     }

@@ -1,4 +1,3 @@
-using LightningFront.CommonV2.Communication.Interfaces;
 using LightningFront.CommonV2.Models.Interfaces.Infos.InputInfos;
 using LightningFront.CommonV2.Models.Interfaces.Infos.WindowInfos.Base;
 
@@ -14,12 +13,8 @@ namespace LightningFront.CommonV2.Models.Interfaces
 
         event AgentModelEventHandler Event;
 
-        IAgent Agent { get; }
-
         void SendAction(IInputInfo action);
 
         void LetsGo(string argument);
-
-        void Stop();
     }
 }

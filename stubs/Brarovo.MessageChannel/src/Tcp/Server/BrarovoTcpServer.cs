@@ -16,7 +16,6 @@ public class BrarovoTcpServer : IDisposable
     private readonly ConcurrentDictionary<Guid, TcpClient> clients = new();
     private TcpListener listener;
 
-    public event EventHandler<ClientEventArgs> ClientConnected;
     public event EventHandler<ClientEventArgs> ClientDisconnected;
     public event EventHandler<ClientMessageReceivedEventArgs> MessageReceived;
 
@@ -109,7 +108,6 @@ public class BrarovoTcpServer : IDisposable
 
     private void Receive(Guid id, TcpClient client)
     {
-        ClientConnected?.Invoke(this, new ClientEventArgs(id));
         try
         {
             var stream = client.GetStream();

@@ -106,7 +106,7 @@ public class BrarovoTcpClientConnector : ITcpClient
             }
 
             logger?.Info($"Connected to {address}:{port}");
-            ServerConnectedEvent?.Invoke(this, new ServerConnectedEventArgs(address));
+            ServerConnectedEvent?.Invoke(this, new ServerConnectedEventArgs());
             try
             {
                 var stream = connected.GetStream();

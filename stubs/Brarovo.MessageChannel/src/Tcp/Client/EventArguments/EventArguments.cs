@@ -15,12 +15,6 @@ public class ServerMessageReceivedEventArgs : EventArgs
 
 public class ServerConnectedEventArgs : EventArgs
 {
-    public ServerConnectedEventArgs(string address)
-    {
-        Address = address;
-    }
-
-    public string Address { get; }
 }
 
 public class ServerDisconnectedEventArgs : EventArgs
