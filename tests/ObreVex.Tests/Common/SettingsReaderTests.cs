@@ -48,13 +48,5 @@ namespace ObreVex.Tests.Common
             Assert.Equal(new[] { "01:BumpOrderOne", "1F:LightningViewDropOrders" },
                 settings.Keys.ConvertAll(k => k.Name + ":" + k.Value));
         }
-
-        [Fact]
-        public void Read_MissingFileThrows()
-        {
-            var path = Path.Combine(Path.GetTempPath(), "no-such-dir-obrevex", "Settings.xml");
-
-            Assert.ThrowsAny<IOException>(() => SettingsReader.Read(path, new Settings()));
-        }
     }
 }

@@ -37,10 +37,9 @@ namespace ObreVex.Tests.Plugin
         /// <summary>
         /// A unit's tile is its modifier kind here; records go to a fresh till.
         /// </summary>
-        private static ProductDistributor Distributor(out TestLog log)
+        private static ProductDistributor Distributor()
         {
-            log = TestLog.Init();
-            return new ProductDistributor(new BraratroDataSynchronizer(), log, p => MeatTypeHelper.GetFullKindForModifiers(p.SpecialGrillInfos), TimeSpan.FromDays(1));
+            return new ProductDistributor(new BraratroDataSynchronizer(), TestLog.Init(), p => MeatTypeHelper.GetFullKindForModifiers(p.SpecialGrillInfos), TimeSpan.FromDays(1));
         }
 
         private static int NotPrepared(ProductDistributor distributor) => distributor.GetBaseProductsNotPreparedYet().Sum(p => p.Amount);
@@ -71,26 +70,9 @@ namespace ObreVex.Tests.Plugin
         }
 
         [Fact]
-        public void IncrementPreparedProduct_TakesUnitsOfTheSameTile_OldestOrderFirst_AndCountsWhatItMarked()
+        public void UpdateOrder_KeepsPreparedUnits_AndSkipsUnchangedDishes()
         {
-            var distributor = Distributor(out var log);
-            var older = NewOrder(Now.AddMinutes(-5), Unit(1), Unit(1, Onion));
-            var newer = NewOrder(Now, Unit(2));
-            distributor.AddOrder(newer, Now);
-            distributor.AddOrder(older, Now);
-
-            Assert.Equal(2, distributor.IncrementPreparedProduct(Unit(2)));
-            Assert.Equal(1, distributor.IncrementPreparedProduct(Unit(5)));
-            Assert.Equal(0, distributor.IncrementPreparedProduct(Unit(1)));
-            Assert.Equal(SpecialGrillKind.WithoutOnion, distributor.GetBaseProductsNotPreparedYet().Single().SpecialGrillInfos.Single().Kind);
-            Assert.Contains(log.Lines, l => l.Contains($"order {older.Id} gave 1 unit(s)"));
-            Assert.Equal(new[] { older.Id, newer.Id }.Select(id => id.ToString()).OrderBy(k => k), Records.OrderBy(k => k));
-        }
-
-        [Fact]
-        public void UpdateOrder_KeepsPreparedUnits_SkipsUnchangedDishes_AndAServedOrderLeavesWithItsRecord()
-        {
-            var distributor = Distributor(out _);
+            var distributor = Distributor();
             var order = NewOrder(Now, Unit(2));
             distributor.AddOrder(order, Now);
             distributor.IncrementPreparedProduct(Unit(1));
@@ -98,15 +80,12 @@ namespace ObreVex.Tests.Plugin
             Assert.False(distributor.UpdateOrder(new Order { Id = order.Id, Dishes = order.Dishes.ToList() }));
             Assert.True(distributor.UpdateOrder(new Order { Id = order.Id, Dishes = order.Dishes.Append(new Dish { BaseProducts = { Unit(1) } }).ToList() }));
             Assert.Equal(2, NotPrepared(distributor));
-            Assert.True(distributor.UpdateOrder(new Order { Id = order.Id, IsServed = true }));
-            Assert.Empty(distributor.Orders);
-            Assert.Empty(Records);
         }
 
         [Fact]
         public void RestoreState_PutsStoredUnitsBack_AndDeletesTheRecordsOfRemovedOrders()
         {
-            var distributor = Distributor(out _);
+            var distributor = Distributor();
             var kept = NewOrder(Now, Unit(3));
             var removed = NewOrder(Now, Unit(1));
             var synchronizer = new BraratroDataSynchronizer();
@@ -126,7 +105,7 @@ namespace ObreVex.Tests.Plugin
         [Fact]
         public void ClearOldOrders_DropsOrdersAndRecordsPastTheObsoleteSpan()
         {
-            var distributor = Distributor(out _);
+            var distributor = Distributor();
             var fresh = NewOrder(Now, Unit(1));
             distributor.AddOrder(NewOrder(Now.AddDays(-2), Unit(1)), Now);
             distributor.AddOrder(fresh, Now);

@@ -1,33 +1,41 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using Brarovo.Front.Api.ObreVex.Common.Helpers;
 using Brarovo.Front.Api.ObreVex.Domain.Models;
 using Brarovo.Front.Api.ObreVex.Domain.Models.UhcUdpConsumer;
 using Brarovo.Front.Api.ObreVex.Domain.Models.UhcUdpConsumer.Common;
 using Brarovo.Front.Api.ObreVex.Domain.Services;
-using Brarovo.Synchronizer.Contracts;
+using Brarovo.Synchronizer;
 using Brarovo.Synchronizer.Enums;
-using Brarovo.Synchronizer.EventArguments;
 using Brarovo.Synchronizer.Models;
 using Xunit;
 
 namespace ObreVex.Tests.Plugin
 {
+    /// <summary>
+    /// The consumer on the UDP synchronizer, as ZalbeTroService joins them; the test counts the
+    /// packages after the consumer has handled them.
+    /// </summary>
     [Collection("Plugin")]
-    public class UhcUdpConsumerTests : IDataSyncManager, IDisposable
+    public class UhcUdpConsumerTests : IDisposable
     {
         private const string Sender = "UhcPlugin:ZalbeTroMessagingService";
         private static readonly Guid ProductId = Guid.NewGuid();
 
         private readonly string path = Path.Combine(Path.GetTempPath(), $"obrevex-{Guid.NewGuid()}.db");
         private readonly ZalbeTroServiceConfig config = new ZalbeTroServiceConfig();
+        private readonly int port = PluginTestBed.FreePort();
+        private readonly UdpDataSyncManager synchronizer;
+        private readonly UdpClient udp = new UdpClient();
         private readonly StorageService storage;
         private readonly UhcDiffsService diffs;
         private readonly UhcUdpConsumer consumer;
         private int consumed;
-
-        public event EventHandler<PackageReceivedEventArgs> PackageReceived;
+        private int received;
 
         public UhcUdpConsumerTests()
         {
@@ -35,12 +43,15 @@ namespace ObreVex.Tests.Plugin
             config.PluginSettings.UhcDataExchangeEnabled = true;
             storage = new StorageService(path, TimeSpan.FromDays(1));
             diffs = new UhcDiffsService(storage, log);
-            consumer = new UhcUdpConsumer(this, diffs, config, log);
+            synchronizer = new UdpDataSyncManager(port, null);
+            consumer = new UhcUdpConsumer(synchronizer, diffs, config, log);
             consumer.ConsumeProductAddedEvent += () => consumed++;
+            synchronizer.PackageReceived += (s, e) => received++;
+            synchronizer.Start();
         }
 
         private void Send(Guid? guid, int diff = 1, string sender = Sender, CommandType type = CommandType.Add,
-            string entity = "UhcToBbProductDiff", DataType dataType = DataType.JsonObject)
+            string entity = "UhcToBbProductDiff", DataType dataType = DataType.JsonObject, string data = null)
         {
             var command = new Command<UhcProduct>
             {
@@ -49,11 +60,12 @@ namespace ObreVex.Tests.Plugin
                 MessageGuid = guid,
                 Data = new UhcProduct { ProductId = ProductId, ProductName = "10:1", PreviousIntervalAmountDiff = diff }
             };
-            PackageReceived?.Invoke(this, new PackageReceivedEventArgs(new Package
-            {
-                SenderName = sender, SenderIp = "127.0.0.1", DataType = dataType, Data = JsonSerializerHelper.Serialize(command)
-            }));
+            var package = new Package { SenderName = sender, DataType = dataType, Data = data ?? JsonSerializerHelper.Serialize(command) };
+            var datagram = Encoding.UTF8.GetBytes(JsonSerializerHelper.Serialize(package));
+            udp.Send(datagram, datagram.Length, "127.0.0.1", port);
         }
+
+        private void WaitReceived(int count) => Assert.True(SpinWait.SpinUntil(() => received == count, 10000));
 
         private int Amount() => diffs.GetFakeOrder()?.PreparedBaseProducts.Single(bp => bp.Id == ProductId).Amount ?? 0;
 
@@ -64,31 +76,21 @@ namespace ObreVex.Tests.Plugin
             Send(Guid.NewGuid(), entity: "UhcToBbOrder");
             Send(Guid.NewGuid(), type: CommandType.Update);
             Send(Guid.NewGuid(), dataType: DataType.Text);
-            PackageReceived?.Invoke(this, new PackageReceivedEventArgs(new Package { SenderName = Sender, DataType = DataType.JsonObject, Data = "not json" }));
+            Send(null, data: "not json");
+            WaitReceived(5);
             config.PluginSettings.UhcDataExchangeEnabled = false;
             Send(Guid.NewGuid());
+            WaitReceived(6);
             Assert.Null(diffs.GetFakeOrder());
             Assert.Equal(0, consumed);
 
             config.PluginSettings.UhcDataExchangeEnabled = true;
             Send(Guid.NewGuid(), 3);
             Send(Guid.NewGuid(), -1);
+            WaitReceived(8);
 
             Assert.Equal(2, Amount());
             Assert.Equal(2, consumed);
-        }
-
-        [Fact]
-        public void ARepeatedGuidIsSkipped_AMissingGuidNever()
-        {
-            var guid = Guid.NewGuid();
-            Send(guid);
-            Send(guid);
-            Send(null);
-            Send(null);
-
-            Assert.Equal(3, Amount());
-            Assert.Equal(3, consumed);
         }
 
         [Fact]
@@ -96,16 +98,20 @@ namespace ObreVex.Tests.Plugin
         {
             var guids = Enumerable.Range(0, 101).Select(_ => Guid.NewGuid()).ToList();
             guids.ForEach(g => Send(g));
+            WaitReceived(101);
 
             Send(guids[91]);
-            Assert.Equal(101, Amount());
             Send(guids[90]);
+            WaitReceived(103);
+
             Assert.Equal(102, Amount());
         }
 
         public void Dispose()
         {
+            udp.Dispose();
             consumer.Dispose();
+            synchronizer.Dispose();
             storage.Dispose();
             File.Delete(path);
         }

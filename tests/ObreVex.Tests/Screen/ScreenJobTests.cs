@@ -1,6 +1,11 @@
+using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
+using System.Media;
+using System.Reflection;
+using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Headless;
@@ -11,7 +16,10 @@ using Brarovo.Common.Helpers;
 using Brarovo.Front.Api.ObreVex.Common.Helpers;
 using Brarovo.Front.Api.ObreVex.Common.LoadingStatus.Enums;
 using Brarovo.Front.Api.ObreVex.Common.Models;
+using LightningFront.CommonV2.Services;
+using LightningFront.CommonV2.Services.Interfaces;
 using LoadingStatus.Helpers.Enums;
+using Splat;
 using Xunit;
 using ZalbeTro.ViewModels.Interfaces.Controls;
 using ZalbeTro.Views.Controls.Simple.Grill;
@@ -57,19 +65,72 @@ public class ScreenJobTests
     }
 
     [AvaloniaFact]
-    public void ViewOverTheChannel_BecomesTilesOfThe4x2Layout()
+    public void ViewOverTheChannel_BecomesTilesOfThe3x2_4x2Or5x2LayoutByItsPlainCount()
     {
         using var run = new ScreenRun();
         run.Window.Show();
 
         Assert.True(Until(() => VisibleTexts(run).Contains("Рыба")));
-        Assert.True(run.Window.GetVisualDescendants().OfType<Grills4x2Control>().Single().IsVisible);
-        Assert.False(run.Window.GetVisualDescendants().OfType<Grills3x2Control>().Single().IsVisible);
+        Assert.True(Shown<Grills4x2Control>(run));
+        Assert.False(Shown<Grills3x2Control>(run));
         Assert.False(run.ViewModel.PluginStatus.IsShow);
         var texts = VisibleTexts(run);
         Assert.Equal(2, texts.Count(t => t == "Говядина"));
         Assert.Contains("5", texts);
         Assert.Contains("Лук", texts);
+
+        var view = View();
+        view.BaseProducts.RemoveAt(3);
+        run.Server.SendToAll(view.Serialize());
+        Assert.True(Until(() => Shown<Grills3x2Control>(run) && !Shown<Grills4x2Control>(run)));
+        view = View();
+        view.BaseProducts.Add(new BurgerMonitorProduct { Id = Guid.NewGuid(), Name = "Индейка", SortIndex = 4 });
+        run.Server.SendToAll(view.Serialize());
+        Assert.True(Until(() => Shown<Grills5x2Control>(run) && VisibleTexts(run).Contains("Индейка")));
+    }
+
+    [AvaloniaFact]
+    public async Task Footer_ShowsTheClockScreenNameTouchscreenAndUhcFlagsAndThePluginsWarning()
+    {
+        using var run = new ScreenRun();
+        run.Window.Show();
+        Assert.True(Until(() => run.Received.Contains("RenewLightningView")));
+        var view = View();
+        view.UhcDataExchangeEnabled = true;
+        view.ShowWarning = true;
+        view.WarningMessage = "Нет связи с braratro";
+
+        run.Server.SendToAll(view.Serialize());
+
+        Assert.True(Until(() => VisibleTexts(run).Contains("Нет связи с braratro")));
+        var texts = VisibleTexts(run);
+        Assert.Contains("Гриль 1", texts);
+        Assert.Equal(2, texts.Count(t => t == "ВКЛ"));
+        Assert.DoesNotContain("ВЫКЛ", texts);
+        await Task.Delay(1500);
+        Assert.Contains(VisibleTexts(run), t => t != "00:00:00" && DateTime.TryParseExact(t, "HH:mm:ss", null, DateTimeStyles.None, out _));
+    }
+
+    [AvaloniaFact]
+    public void Sound_PlaysWhenTheCountsRise_AndNotWhenTheyFall()
+    {
+        using var run = new ScreenRun();
+        run.Window.Show();
+        Assert.True(Until(() => VisibleTexts(run).Contains("Рыба")));
+        var player = (SoundPlayer)typeof(SoundPlayerService).GetField("soundPlayer", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(Locator.Current.GetService<ISoundPlayerService>());
+        var played = player.PlayCount;
+        var view = View();
+
+        view.BaseProducts[2].Amount = 4;
+        run.Server.SendToAll(view.Serialize());
+        Assert.True(Until(() => VisibleTexts(run).Contains("4")));
+        Assert.Equal(played, player.PlayCount);
+
+        view.BaseProducts[2].Amount = 7;
+        run.Server.SendToAll(view.Serialize());
+        Assert.True(Until(() => VisibleTexts(run).Contains("7")));
+        Assert.Equal(played + 1, player.PlayCount);
     }
 
     [AvaloniaFact]
@@ -104,19 +165,24 @@ public class ScreenJobTests
     [AvaloniaFact]
     public void OldOrdersPopup_ClosesOnItsTimerAndOnATap()
     {
-        using var run = new ScreenRun();
-        run.Window.Show();
-        Assert.True(Until(() => run.Received.Contains("RenewLightningView")));
         var error = View(new ErrorThatCanBeClose { IsErrorExists = true, IsOldOrdersError = true, ErrorMessage = "Старые заказы" }).Serialize();
+        using (var run = new ScreenRun())
+        {
+            run.Window.Show();
+            Assert.True(Until(() => run.Received.Contains("RenewLightningView")));
+            run.Server.SendToAll(error);
+            Assert.True(Until(() => run.ViewModel.ShowingErrorWithTimer));
+            Assert.True(Until(() => !run.ViewModel.ShowingErrorWithTimer));
+        }
 
-        run.Server.SendToAll(error);
-        Assert.True(Until(() => run.ViewModel.ShowingErrorWithTimer));
-        Assert.True(Until(() => !run.ViewModel.ShowingErrorWithTimer));
-
-        run.Server.SendToAll(error);
-        Assert.True(Until(() => run.ViewModel.ShowingErrorWithTimer && VisibleTexts(run).Contains("Старые заказы")));
-        Tap(run, run.Window.GetVisualDescendants().OfType<TextBlock>().Single(t => t.Text == "Старые заказы"));
-        Assert.False(run.ViewModel.ShowingErrorWithTimer);
+        // Only the tap can close it within the hour its timer runs.
+        using var tapped = new ScreenRun(root => root.Element("FrontSettings").Element("OldOrdersMessageTimeout").Value = "3600");
+        tapped.Window.Show();
+        Assert.True(Until(() => tapped.Received.Contains("RenewLightningView")));
+        tapped.Server.SendToAll(error);
+        Assert.True(Until(() => tapped.ViewModel.ShowingErrorWithTimer && VisibleTexts(tapped).Contains("Старые заказы")));
+        Tap(tapped, tapped.Window.GetVisualDescendants().OfType<TextBlock>().Single(t => t.Text == "Старые заказы"));
+        Assert.False(tapped.ViewModel.ShowingErrorWithTimer);
     }
 
     [AvaloniaFact]
@@ -130,6 +196,8 @@ public class ScreenJobTests
 
         Assert.True(Until(() => run.Disconnected == 1));
     }
+
+    private static bool Shown<T>(ScreenRun run) where T : Visual => run.Window.GetVisualDescendants().OfType<T>().Single().IsVisible;
 
     private static string[] VisibleTexts(ScreenRun run) =>
         run.Window.GetVisualDescendants().OfType<TextBlock>().Where(t => t.IsEffectivelyVisible).Select(t => t.Text).ToArray();

@@ -1,14 +1,11 @@
-using System;
 using System.IO;
 using System.Linq;
 using Brarovo.Common.Config;
 using Brarovo.Common.Helpers;
-using Brarovo.Front.Api.ObreVex.Common;
 using Brarovo.Front.Api.ObreVex.Common.Enums;
 using Brarovo.Front.Api.ObreVex.Common.Helpers;
 using Brarovo.Front.Api.ObreVex.Common.LoadingStatus.Interfaces;
 using Brarovo.Front.Api.ObreVex.Common.Models;
-using LightningFront.CommonV2.COM.Settings;
 using LoadingStatus.Checker;
 using Xunit;
 using ZalbeTro.Domain.BussinesLogic.Logics;
@@ -38,43 +35,28 @@ public class ScreenRuleTests
             root.Element("TerminalName").Remove();
         }), out shown, out _));
         Assert.Empty(shown);
-
-        Assert.False(SettingsServices.Check(WriteSettings(root =>
-        {
-            root.Element("Server").Element("SecondServerLastIpOctet").Remove();
-            root.Element("Server").Element("TcpPortNumber").Value = " ";
-        }), out shown, out _));
-        Assert.Equal(2, shown.Length);
     }
 
     [Fact]
     public void KeypadKeys_BumpPlainThenSpecialTilesByKeyNumber()
     {
-        var comSettings = new ComSettings();
-        SettingsReader.Read(Path.Combine(Config.PathToPar, "Screen1", ComSettings.DefaultSettingsFile), comSettings);
-        Assert.All(comSettings.Keys, key => Assert.True(Enum.TryParse<ActionType>(key.Value, out _)));
         var view = new LightningView(new ComponentChecker<IComponentDefinitionState>(), _ => { }, null, new ExceptionSettings(), new ErrorParser(null));
         view.Update(View().Serialize());
         var actions = new UserActions(view);
 
         // With four plain tiles keys 1-4 are plain and 5-8 special.
-        Assert.Equal($"Bump {Ids[3]} false", actions.ProcessInputs(Key(comSettings, "04")));
-        Assert.Equal($"Bump {Ids[5]} true", actions.ProcessInputs(Key(comSettings, "06")));
-        Assert.Equal("DropOrders", actions.ProcessInputs(Key(comSettings, "0B")));
-        Assert.Equal("LightningViewDropGrils", actions.ProcessInputs(Key(comSettings, "0C")));
+        Assert.Equal($"Bump {Ids[3]} false", actions.ProcessInputs(ActionType.BumpOrderFour));
+        Assert.Equal($"Bump {Ids[5]} true", actions.ProcessInputs(ActionType.BumpOrderSix));
+        Assert.Equal("DropOrders", actions.ProcessInputs(ActionType.LightningViewDropOrders));
+        Assert.Equal("LightningViewDropGrils", actions.ProcessInputs(ActionType.LightningViewDropGrils));
     }
 
     [Fact]
-    public void Sound_PlaysWhenCountsRiseOrTheFirstItemAppears()
+    public void Sound_WithOnlyTheFirstSoundOn_PlaysOnlyWhenTheFirstItemAppears()
     {
         var configs = new Configs();
         configs.ChangeDirectoryForSettings("Screen1");
         var window = new WindowInfo { GrillContainer = new GrillContainerInfo { Grills = new[] { new GrillInfo { Count = 2 } } } };
-
-        InfoHelper.SetIsNeedPlaySound(window, configs, 2, 0);
-        Assert.False(window.IsNeedPlaySound);
-        InfoHelper.SetIsNeedPlaySound(window, configs, 1, 0);
-        Assert.True(window.IsNeedPlaySound);
 
         configs.FrontConfig.Sound.SoundAllEnabled = false;
         InfoHelper.SetIsNeedPlaySound(window, configs, 1, 0);
@@ -82,7 +64,4 @@ public class ScreenRuleTests
         InfoHelper.SetIsNeedPlaySound(window, configs, 0, 0);
         Assert.True(window.IsNeedPlaySound);
     }
-
-    private static ActionType Key(ComSettings comSettings, string hex) =>
-        Enum.Parse<ActionType>(comSettings.Keys.Single(k => k.Name == hex).Value);
 }

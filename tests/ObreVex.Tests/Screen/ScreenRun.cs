@@ -23,6 +23,8 @@ using ZalbeTro.ViewModels.Interfaces;
 using ZalbeTro.Views;
 
 [assembly: Avalonia.Headless.AvaloniaTestApplication(typeof(ObreVex.Tests.Screen.ScreenRun))]
+// One application for every test, as the program has one: the footer keeps the first timer service.
+[assembly: Avalonia.Headless.AvaloniaTestIsolation(Avalonia.Headless.AvaloniaTestIsolationLevel.PerAssembly)]
 
 namespace ObreVex.Tests.Screen;
 
