@@ -31,10 +31,10 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
 
         /// <summary>
         /// A dish per item; an item whose product holds no base product gets a dish without them.
-        /// Each base product carries the item's modifiers whose article number is a special grill's and
-        /// that were taken off (Present false: deleted or at amount 0). A removed order, or one whose items are all
-        /// served or deleted, comes back with IsServed. Null when the order cannot be read; the reason
-        /// goes to KitchenOrdersErrorEvent.
+        /// Each base product carries the item's modifiers whose article number is a special grill's
+        /// and that were taken off (Present false: deleted or at amount 0). A removed order, or one
+        /// whose items are all served or deleted, comes back with IsServed. Null when the order
+        /// cannot be read; the reason goes to KitchenOrdersErrorEvent.
         /// </summary>
         public Order ToOrder(EntityChangedEventArgs<IKitchenOrder> kitchenOrder)
         {
