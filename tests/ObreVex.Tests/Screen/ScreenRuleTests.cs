@@ -1,5 +1,8 @@
 using System.IO;
 using System.Linq;
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
 using Brarovo.Common.Config;
 using Brarovo.Common.Helpers;
 using Brarovo.Front.Api.ObreVex.Common.Enums;
@@ -14,6 +17,7 @@ using ZalbeTro.Models.Helpers;
 using ZalbeTro.Models.Infos.ControlInfos;
 using ZalbeTro.Models.Infos.WindowInfos;
 using ZalbeTro.Services;
+using ZalbeTro.Views.Controls.Zones;
 using static ObreVex.Tests.Screen.ScreenRun;
 
 namespace ObreVex.Tests.Screen;
@@ -49,6 +53,15 @@ public class ScreenRuleTests
         Assert.Equal($"Bump {Ids[5]} true", actions.ProcessInputs(ActionType.BumpOrderSix));
         Assert.Equal("DropOrders", actions.ProcessInputs(ActionType.LightningViewDropOrders));
         Assert.Equal("LightningViewDropGrils", actions.ProcessInputs(ActionType.LightningViewDropGrils));
+    }
+
+    [AvaloniaFact]
+    public void GrillsControl_ShownWithoutAViewModel_LeavesTheLayoutsAlone()
+    {
+        var window = new Window { Content = new GrillsControl() };
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+        window.Close();
     }
 
     [Fact]

@@ -65,13 +65,17 @@ namespace ZalbeTro.ViewModels.Style
         public int FontSizeRemovedModifier
         {
             get => fontSizeRemovedModifier;
-            set => this.RaiseAndSetIfChanged(ref fontSizeRemovedModifier, value);
+            set
+            {
+                this.RaiseAndSetIfChanged(ref fontSizeRemovedModifier, value);
+                this.RaisePropertyChanged(nameof(WhithoutModifierTextMargin));
+            }
         }
 
         /// <summary>
         /// Shifts text up by a quarter of the removed-modifier font size. For example, size 15
-        /// gives 15 / 4 = 3, producing Thickness(1, -3, 0, 3). This value does not raise change
-        /// notification when FontSizeRemovedModifier changes.
+        /// gives 15 / 4 = 3, producing Thickness(1, -3, 0, 3). Its change is raised with
+        /// FontSizeRemovedModifier's.
         /// </summary>
         public Thickness WhithoutModifierTextMargin
         {
@@ -158,11 +162,13 @@ namespace ZalbeTro.ViewModels.Style
                 IsActiveTouchscreen = zalbeTroWindowInfo.StyleConfig.IsActiveTouchscreen;
                 IsFullScreen = zalbeTroWindowInfo.StyleConfig.IsFullScreen;
                 // An empty file name keeps the previous image rather than clearing it. The path is
-                // relative to the assets folder.
+                // relative to the assets folder; the image it replaces is released.
                 if (!string.IsNullOrEmpty(zalbeTroWindowInfo.StyleConfig.ImageNoFileName))
                 {
+                    var previousImageNo = ImageNo;
                     ImageNo = new Bitmap(Path.Combine(Brarovo.Common.Config.Config.PathToAssets,
                         zalbeTroWindowInfo.StyleConfig.ImageNoFileName));
+                    previousImageNo?.Dispose();
                 }
 
                 DesiredScreenIndex = zalbeTroWindowInfo.StyleConfig.DesiredScreenIndex;

@@ -120,10 +120,11 @@ namespace ZalbeTro.ViewModels.Controls.Zones
                 return true;
             }
 
-            // When the incoming list is at least as long as the current one, the rows are rebuilt
-            // in the incoming order: matched rows are reused and unmatched ones are created. Rows
-            // whose SortIndex no longer appears are dropped.
-            if (GrillViewModels.Length <= grillsInfo.Length)
+            // When the incoming list is at least as long as the current one, or brings a SortIndex
+            // no row has, the rows are rebuilt in the incoming order: matched rows are reused and
+            // unmatched ones are created. Rows whose SortIndex no longer appears are dropped.
+            if (GrillViewModels.Length <= grillsInfo.Length
+                || grillsInfo.Any(data => GrillViewModels.All(grill => grill.SortIndex != data.SortIndex)))
             {
                 var grillViewModelList = new System.Collections.Generic.List<IGrillViewModel>();
                 var flag = false;
@@ -157,9 +158,10 @@ namespace ZalbeTro.ViewModels.Controls.Zones
                 return flag;
             }
             
-            // When the incoming list is shorter, the row set is kept. A row with no matching
-            // SortIndex receives null, which SpecificUpdate turns into a hidden row. For example,
-            // with 5 rows and 3 infos, 2 rows become invisible and false is returned.
+            // When the incoming list is shorter and holds no new SortIndex, the row set is kept.
+            // A row with no matching SortIndex receives null, which SpecificUpdate turns into a
+            // hidden row. For example, with 5 rows and 3 infos, 2 rows become invisible and false
+            // is returned.
             foreach (var grillViewModel in GrillViewModels)
             {
                 var data = grillsInfo.FirstOrDefault(grill => grill.SortIndex == grillViewModel.SortIndex);

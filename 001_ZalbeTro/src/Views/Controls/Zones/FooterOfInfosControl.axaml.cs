@@ -70,9 +70,7 @@ namespace ZalbeTro.Views.Controls.Zones
 					.ObserveOn(ReactiveUI.RxApp.MainThreadScheduler)
 					.Subscribe(b =>
 					{
-						// The comparison ignores case, so a new message that differs only in
-						// letter case leaves the old text on screen.
-						if (!string.Equals(tbWarningMessage.Text, b, StringComparison.CurrentCultureIgnoreCase))
+						if (!string.Equals(tbWarningMessage.Text, b, StringComparison.Ordinal))
 						{
 							tbWarningMessage.Text = b;
 						}

@@ -18,9 +18,9 @@ public partial class GrillsControl : ReactiveUserControl<IGrillsViewModel>
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(b =>
                 {
-                    // Binding waits until both grill collections exist; otherwise the layouts keep
-                    // their previous DataContext.
-                    if (b.SpecialGrillViewModels == null || b.GrillViewModels == null) {
+                    // Binding waits until the view model and both grill collections exist;
+                    // otherwise the layouts keep their previous DataContext.
+                    if (b?.SpecialGrillViewModels == null || b.GrillViewModels == null) {
                         return;
                     }
 
