@@ -374,8 +374,8 @@ public class LightningBusinessLogic : IAgent
 	/// </summary>
 	private void SendMessage(string message)
 	{
-		// Empty or null messages are never sent.
-		if (!string.IsNullOrEmpty(message))
+		// Empty or null messages are never sent, nor any message before the TCP client exists.
+		if (!string.IsNullOrEmpty(message) && tcpClient != null)
 		{
 			tcpClient.SendMessage(message);
 			logger.Info("[LightningBusinessLogic:SendMessage] SendMessage " + message + ".");

@@ -21,6 +21,7 @@ using LightningFront.CommonV2.Services.Interfaces;
 using LoadingStatus.Helpers.Enums;
 using Splat;
 using Xunit;
+using ZalbeTro.ViewModels.Controls.Zones;
 using ZalbeTro.ViewModels.Interfaces.Controls;
 using ZalbeTro.Views.Controls.Simple.Grill;
 using ZalbeTro.Views.Controls.Simple.Grills;
@@ -137,6 +138,9 @@ public class ScreenJobTests
     public void TouchTaps_SendBumpByNumberOfTheTile()
     {
         using var run = new ScreenRun();
+        // A tap before the window is up finds no TCP client yet and sends nothing.
+        Assert.True(Until(() => ((GrillsViewModel)run.ViewModel.Grills).IsTouchScreenEnabled));
+        run.ViewModel.Grills.BumpGrill(0, false);
         run.Window.Show();
         Assert.True(Until(() => VisibleTexts(run).Contains("Рыба")));
 

@@ -75,16 +75,17 @@ namespace ZalbeTro.Domain.BussinesLogic.Logics
     {
       lock (locker)
       {
-        bbStatus = new PluginStatus();
+        var status = new PluginStatus();
         foreach (var componentState in sender.ComponentStates)
         {
-          bbStatus.ComponentStatuses.Add(new ComponentStatus()
+          status.ComponentStatuses.Add(new ComponentStatus()
           {
             Id = componentState.Id,
             Status = componentState.Status ?? Status.PartiallySuccess,
             Messages = componentState.Messages
           });
         }
+        bbStatus = status;
         InternalViewUpdate();
       }
     }
@@ -164,17 +165,18 @@ namespace ZalbeTro.Domain.BussinesLogic.Logics
             // sides succeed, later messages cannot change them.
             if (view.PluginStatus != null && !LoadingStatusIsSuccess)
             {
-              pluginStatus = new PluginStatus();
+              var status = new PluginStatus();
 
               foreach (var componentStatus in view.PluginStatus.ComponentStatuses)
               {
-                pluginStatus.ComponentStatuses.Add(new ComponentStatus()
+                status.ComponentStatuses.Add(new ComponentStatus()
                 {
                   Id = componentStatus.Id,
                   Status = componentStatus.Status,
                   Messages = componentStatus.Messages
                 });
               }
+              pluginStatus = status;
             }
 
             // A closable error turns on both flags, so it stays on screen through later messages
@@ -359,7 +361,8 @@ namespace ZalbeTro.Domain.BussinesLogic.Logics
     }
 
     /// <summary>
-    /// Reads without the lock. Messages arrays are copied so callers cannot change the stored
+    /// Reads without the lock: each status is filled before it is stored, so a read never sees a
+    /// list being filled. Messages arrays are copied so callers cannot change the stored
     /// statuses. Server statuses are included only when checker statuses exist.
     /// </summary>
     public PluginStatus GetTerminalStatus()
