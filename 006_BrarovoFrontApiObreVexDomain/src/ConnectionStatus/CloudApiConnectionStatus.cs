@@ -8,8 +8,8 @@ namespace Brarovo.Front.Api.ObreVex.Domain.ConnectionStatus
     {
         private const string CloudApiConnectionStatusNotificationSubscriptionName = "CloudApiConnectionStatus";
         /// <summary>
-        /// Manual reset, so once set it stays signalled and every waiter is released; nothing in
-        /// this class resets it.
+        /// Manual reset, so while set it stays signalled and every waiter is released; any message
+        /// other than "Alive" resets it.
         /// </summary>
         public static readonly EventWaitHandle Connected;
 
@@ -32,9 +32,8 @@ namespace Brarovo.Front.Api.ObreVex.Domain.ConnectionStatus
 
                 case "Inactive":
                 default:
-                    // Any message other than "Alive" throws inside the subscription handler rather
-                    // than clearing the Connected signal.
-                    throw new Exception(string.Empty);
+                    Connected.Reset();
+                    break;
             }
         }
     }

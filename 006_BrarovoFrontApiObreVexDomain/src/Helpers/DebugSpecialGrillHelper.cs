@@ -344,7 +344,7 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Helpers
             // A clone is passed on so changes made by the receiver do not reach the stored order,
             // which is changed again on update.
             var clonedOrder = order.Clone();
-            updateOrder(clonedOrder, true);
+            updateOrder?.Invoke(clonedOrder, true);
         }
 
         /// <summary>
@@ -409,7 +409,7 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Helpers
             dishes.AddRange(newDishesForAdd);
             order.Dishes = dishes;
             var clonedOrder = order.Clone();
-            updateOrder(clonedOrder, false);
+            updateOrder?.Invoke(clonedOrder, false);
         }
         #endregion
     }

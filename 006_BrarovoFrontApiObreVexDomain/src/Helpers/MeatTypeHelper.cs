@@ -217,7 +217,7 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Helpers
                 }
                 return SpecialGrillKind.None;
             }
-            return SpecialGrillKind.None;
+            return result;
         }
     }
 }

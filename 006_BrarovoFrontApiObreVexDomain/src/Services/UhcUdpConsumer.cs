@@ -90,8 +90,8 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
             if (receivedProduct.Entity != ProductDiffEntityName)
                 return;
 
-            // The lock covers only the GUID bookkeeping, so diff handling below runs outside it
-            // and two messages can reach the storage service at the same time.
+            // The diff handling below takes the lock again, so two messages never reach the
+            // placeholder order at the same time.
             lock (lockObject)
             {
                 // A message with no GUID is never checked for duplicates and is applied every time
@@ -128,8 +128,11 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
 
             // The GUID is recorded before this call, so if handling throws, a resend of the same
             // message is skipped as a duplicate.
-            uhcDiffs.HandleReceivedProduct(receivedProduct.Data);
-            ConsumeProductAddedEvent?.Invoke();
+            lock (lockObject)
+            {
+                uhcDiffs.HandleReceivedProduct(receivedProduct.Data);
+                ConsumeProductAddedEvent?.Invoke();
+            }
         }
 
         private Command<UhcProduct> TryGetProduct(Package package)

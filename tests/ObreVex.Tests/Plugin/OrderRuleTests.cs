@@ -62,6 +62,7 @@ namespace ObreVex.Tests.Plugin
             Assert.Equal(SpecialGrillKind.None, MeatTypeHelper.ParseSpecialGrillKind(" ", settings));
             Assert.Equal(SpecialGrillKind.WithoutOnionAndSalt, MeatTypeHelper.GetFullKindForModifiers(new List<SpecialGrillInfo> { Salt, Onion }));
             Assert.Equal(SpecialGrillKind.WithoutSalt, MeatTypeHelper.GetFullKindForModifiers(new List<SpecialGrillInfo> { Salt, Salt }));
+            Assert.Equal(SpecialGrillKind.WithoutOnion, MeatTypeHelper.GetFullKindForModifiers(new List<SpecialGrillInfo> { new SpecialGrillInfo(), Onion }));
             Assert.True(MeatTypeHelper.CanDisplay(MeatRatio.TenToOne, new List<SpecialGrillInfo> { Onion, Salt }, settings));
             Assert.False(MeatTypeHelper.CanDisplay(MeatRatio.ThreeToOne, new List<SpecialGrillInfo> { Onion }, settings));
             Assert.False(MeatTypeHelper.CanDisplay(MeatRatio.TenToOne, (List<SpecialGrillInfo>)null, settings));
