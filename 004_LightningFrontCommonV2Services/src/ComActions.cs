@@ -78,6 +78,7 @@ namespace LightningFront.CommonV2.Services
                 serialPort.Handshake = Handshake.None;
                 serialPort.DataReceived += SerialPortOnDataReceived;
                 serialPort.DtrEnable = connection.DtrEnable;
+                searcher?.Dispose();
                 searcher = new ManagementObjectSearcher("root\\cimv2", "SELECT * FROM Win32_PnPEntity WHERE ClassGuid=\"{4d36e978-e325-11ce-bfc1-08002be10318}\""); 
 
                 return true;
@@ -129,7 +130,7 @@ namespace LightningFront.CommonV2.Services
 
                 if (!string.IsNullOrWhiteSpace(result) || !port.IsOpen)
                 {
-                    log.Info($"comAction = \"{result}\" serialPort.IsOpen = \"{serialPort.IsOpen}\"");
+                    log.Info($"comAction = \"{result}\" serialPort.IsOpen = \"{port.IsOpen}\"");
                 }
             }
             catch (Exception ex)
@@ -299,10 +300,10 @@ namespace LightningFront.CommonV2.Services
             }
 
             var flag = false;
-            var instances = searcher.Get();
+            using var instances = searcher.Get();
             foreach (var o in instances)
             {
-                var deviceDescription = (ManagementObject) o;
+                using var deviceDescription = (ManagementObject) o;
                 // A device matches when its Caption contains the configured port name.
                 if (deviceDescription == null || deviceDescription["Caption"] == null ||
                     !deviceDescription["Caption"].ToString().Contains(comSettings.Connection.Port))
