@@ -19,7 +19,7 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Contracts
         /// The out flag is false when some orders could not be parsed.
         /// </summary>
         List<Models.Order> GetActualOrders(out bool parsedWithoutErrors);
-        void ProductsChanged(object o, BraratroProductsResponse braratroProductsResponse);
+        void ProductsChanged(object sender, BraratroProductsResponse braratroProductsResponse);
         /// <summary>
         /// Age is judged against the time passed in, not the clock.
         /// </summary>

@@ -21,8 +21,7 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Extensions
         {
             var hour = dateTime.Hour.ToString("D2");
             var minute = dateTime.Minute.ToString("D2");
-            string result = $"{hour}:{minute}";
-            return result;
+            return $"{hour}:{minute}";
         }
 
         /// <summary>

@@ -7,16 +7,16 @@ using Brarovo.Front.Api.ObreVex.Common.Models;
 
 namespace Brarovo.Front.Api.ObreVex.Domain.Models {
     public static class TerminalLoadingStatusHelper {
-        public static List<TerminalLoadingStatus> GetTerminalLoadingStatus(this PluginStatus statuses) {
+        public static List<TerminalLoadingStatus> GetTerminalLoadingStatus(this PluginStatus pluginStatus) {
             var result = new List<TerminalLoadingStatus>();
 
             // A null plugin status or null component list yields an empty list rather than an
             // exception, so callers can always enumerate the result.
-            if (statuses == null || statuses.ComponentStatuses == null) {
+            if (pluginStatus == null || pluginStatus.ComponentStatuses == null) {
                 return result;
             }
 
-            foreach (var status in statuses.ComponentStatuses) {
+            foreach (var status in pluginStatus.ComponentStatuses) {
                 // Status supplies colour and text through its StatusValueAttribute, while Id
                 // supplies the step name through its DescriptionAttribute.
                 var statusAttr = EnumHelper.GetAttributeOfType<StatusValueAttribute>(status.Status);

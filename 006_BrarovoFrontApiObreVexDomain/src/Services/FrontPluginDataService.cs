@@ -116,7 +116,7 @@ namespace Brarovo.Front.Api.ObreVex.Domain.Services
             return orders;
         }
 
-        public void ProductsChanged(object o, BraratroProductsResponse braratroProductsResponse)
+        public void ProductsChanged(object sender, BraratroProductsResponse braratroProductsResponse)
         {
             this.braratroProductsResponse = braratroProductsResponse;
         }

@@ -39,7 +39,7 @@ public sealed class ObreVexPlugin : IFrontPlugin
 		GetHeadInfo();
 		// A fallback helper with no NLog logger, set up before the try block so the catch block
 		// can still report when config reading or service creation fails.
-		_eventViewerHelper = new EventViewerHelper((NLog.ILogger)null, "Application", "Application", false);
+		_eventViewerHelper = new EventViewerHelper(null, "Application", "Application", false);
 
 		try
 		{				
@@ -121,9 +121,9 @@ public sealed class ObreVexPlugin : IFrontPlugin
 	public void Dispose()
 	{
 		_zalbeTroService?.StopService();
-		((IDisposable)_zalbeTroService)?.Dispose();
-		((IDisposable)_storageService)?.Dispose();
-		((IDisposable)_productsService)?.Dispose();
+		_zalbeTroService?.Dispose();
+		_storageService?.Dispose();
+		_productsService?.Dispose();
 
 		PluginContext.Log.Info("ObreVexPlugin:StopService");
 	}
@@ -150,9 +150,8 @@ public sealed class ObreVexPlugin : IFrontPlugin
 
 	private void GetHeadInfo()
 	{
-		string v = Assembly.GetExecutingAssembly().GetName().Version?.ToString();
-		IPHostEntry host;
-		host = Dns.GetHostEntry(Dns.GetHostName());
+		string version = Assembly.GetExecutingAssembly().GetName().Version?.ToString();
+		IPHostEntry host = Dns.GetHostEntry(Dns.GetHostName());
 		string ip = string.Empty;
 		// When there are several IPv4 addresses, the last one in the list is logged; with none,
 		// the ip text stays empty.
@@ -160,7 +159,7 @@ public sealed class ObreVexPlugin : IFrontPlugin
 			if (addr.AddressFamily == AddressFamily.InterNetwork)
 				ip = addr.ToString();
 		string wsName = Environment.MachineName;
-		string progTitle = "v" + v + " (ip=" + ip + ") (ws=" + wsName + ")";
+		string progTitle = "v" + version + " (ip=" + ip + ") (ws=" + wsName + ")";
 		PluginContext.Log.Info("ProgramTitle = " + progTitle);
 	}
 }
