@@ -177,7 +177,7 @@ namespace LightningFront.CommonV2.Services
         /// </summary>
         private void StartOpen()
         {
-            var portStatus = 1;
+            var attempt = 1;
             var sent = false;
             while (true)
             {
@@ -200,8 +200,8 @@ namespace LightningFront.CommonV2.Services
                     sent = true;
                 }
                 
-                Thread.Sleep(TimeSpan.FromSeconds(10 * portStatus));
-                portStatus++;
+                Thread.Sleep(TimeSpan.FromSeconds(10 * attempt));
+                attempt++;
             }
         }
         
@@ -299,7 +299,7 @@ namespace LightningFront.CommonV2.Services
                 return true;
             }
 
-            var flag = false;
+            var portFound = false;
             using var instances = searcher.Get();
             foreach (var o in instances)
             {
@@ -312,13 +312,13 @@ namespace LightningFront.CommonV2.Services
                 }
 
                 log.Info($"Found com port " + comSettings.Connection.Port);
-                flag = true;
+                portFound = true;
                 break;
             }
 
             // The port counts as healthy only if the device is still listed, the port is open and
             // this instance is not disposed.
-            if (flag && serialPort != null && serialPort.IsOpen && !disposed)
+            if (portFound && serialPort != null && serialPort.IsOpen && !disposed)
             {
                 return true;
             }

@@ -75,7 +75,7 @@ public class LightningBusinessLogic : IAgent
 		logger.Info("LightningBusinessLogic is started.");
 
 		// The timer service may not be registered, in which case no timer is started.
-		var timer = DependencyResolverMixins.GetService<ITimerService>(Splat.Locator.Current);
+		var timer = Locator.Current.GetService<ITimerService>();
 		timer?.StartTimer();
 	}
 
@@ -271,9 +271,9 @@ public class LightningBusinessLogic : IAgent
 		checker.StartProcessing();
 	}
 
-	private void ProcessingConnection(bool obj)
+	private void ProcessingConnection(bool isConnected)
 	{
-		logger.Info($"Comport connected = {obj}");
+		logger.Info($"Comport connected = {isConnected}");
 	}
 
 	public void Stop()
@@ -339,8 +339,8 @@ public class LightningBusinessLogic : IAgent
 		// Serial-port input that is empty or is not an ActionType name is silently dropped.
 		if (!string.IsNullOrEmpty(input) && Enum.TryParse(input, out ActionType actionType))
 		{
-			var tData = actions.ProcessInputs(actionType);
-			SendMessage(tData);
+			var message = actions.ProcessInputs(actionType);
+			SendMessage(message);
 		}
 	}
 

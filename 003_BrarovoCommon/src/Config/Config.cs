@@ -51,9 +51,8 @@ namespace Brarovo.Common.Config
         /// </summary>
         private static string FindFolder(string name)
         {
-            var path = string.Empty;
             var assemblyRoot = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            path = Path.Combine(assemblyRoot, name);
+            var path = Path.Combine(assemblyRoot, name);
 
             if (!Directory.Exists(path))
             {

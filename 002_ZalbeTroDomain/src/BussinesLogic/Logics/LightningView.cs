@@ -141,12 +141,12 @@ namespace ZalbeTro.Domain.BussinesLogic.Logics
                   {
                     if (info != null)
                     {
-                      var tempmodinfo = new ModificatorInfo()
+                      var modificatorInfo = new ModificatorInfo()
                       {
                         Name = info.Name,
                         IsWithout = !info.Present
                       };
-                      specgril.ModificatorList.Add(tempmodinfo);
+                      specgril.ModificatorList.Add(modificatorInfo);
                     }
                   }
                   specGrils.Add(specgril);
@@ -220,12 +220,11 @@ namespace ZalbeTro.Domain.BussinesLogic.Logics
       lock (locker)
       {
         log.Info($"LightningView:SendBumpByNumberFromCom {number}");
-        var result = string.Empty;
         if (window is Entities.Window w && w.Grils != null)
         {
-          var grils = w.Grils.Count();
+          var grilCount = w.Grils.Count();
 
-          if (grils >= 5)
+          if (grilCount >= 5)
           {
             return number switch
             {
@@ -234,7 +233,7 @@ namespace ZalbeTro.Domain.BussinesLogic.Logics
               _ => LogNotFoundNumber(number),
             };
           }
-          else if (grils == 4)
+          else if (grilCount == 4)
           {
             return number switch
             {
@@ -254,7 +253,7 @@ namespace ZalbeTro.Domain.BussinesLogic.Logics
           }
         }
         // Empty when no window or no grills have arrived yet.
-        return result;
+        return string.Empty;
       }
     }
 
@@ -311,8 +310,7 @@ namespace ZalbeTro.Domain.BussinesLogic.Logics
       {
         var window = new Entities.Window();
         window.MaxAttempts = connectionAttempts;
-        var val = errorParser.GetInternalErrorText("ConnectionRefused");
-        window.ExceptionMessage = val;
+        window.ExceptionMessage = errorParser.GetInternalErrorText("ConnectionRefused");
         if (connectionAttempts != 0 && attemptNumber >= connectionAttempts)
         {
           // -1 tells the screen that the attempts ran out, not that a retry number is showing.

@@ -25,30 +25,30 @@ namespace ZalbeTro.Domain.BussinesLogic.Logics
     /// </summary>
     public string GetUserAction(IInput input)
     {
-      ActionType referral = default;
+      ActionType actionType = default;
       int bumpNumber = 0;
       bool isSpecGrill = false;
       try
       {
         if (input is GraphicInitialized)
         {
-          referral = ActionType.RenewLightningView;
+          actionType = ActionType.RenewLightningView;
         }
         else if (input is BumpInput bumpInput)
         {
-          referral = ActionType.BumpByNumber;
+          actionType = ActionType.BumpByNumber;
           bumpNumber = bumpInput.SortIndex;
           isSpecGrill = bumpInput.isSpecGrill;
         }
         else if (input is KeyInput keyInput)
         {
           if (keyInput.command == Constants.IdOperations.DropOrders)
-            referral = ActionType.LightningViewDropOrders;
+            actionType = ActionType.LightningViewDropOrders;
         }
         else if (input is CommandInput commandInput)
         {
           if (commandInput.command is Constants.IdOperations.ResendDataToComplete or Constants.IdOperations.CloseOldOrdersError)
-            referral = ActionType.HideOldOrdersErrorWithTimer;
+            actionType = ActionType.HideOldOrdersErrorWithTimer;
         }
       }
       catch (Exception ex)
@@ -56,7 +56,7 @@ namespace ZalbeTro.Domain.BussinesLogic.Logics
         log.Error(ex.ToString());
       }
       // Runs even after an exception, using whatever fields were set before it was thrown.
-      return ProcessInputs(referral, bumpNumber, isSpecGrill);
+      return ProcessInputs(actionType, bumpNumber, isSpecGrill);
     }
 
     public string ProcessInputs(ActionType action, int value = 0, bool isSpecGrill = false)
@@ -70,80 +70,80 @@ namespace ZalbeTro.Domain.BussinesLogic.Logics
     /// </summary>
     private string ProcessUserAction(ActionType action, int value = 0, bool isSpecGrill = false)
     {
-      string trueValue = string.Empty;
+      string message = string.Empty;
       log.Info($"Process BB UserAction action \"{action}\"");
       switch (action)
       {
         case ActionType.RenewLightningView:
           {
-            trueValue = $"{ActionType.RenewLightningView}";
+            message = $"{ActionType.RenewLightningView}";
             break;
           }
         case ActionType.BumpByNumber:
           {
             // The bump info part is empty when the item is not found, which leaves a trailing
             // space.
-            trueValue = $"{action} {view.GetBumpInfoByIndexAndSpecGrill(value, isSpecGrill)}";
+            message = $"{action} {view.GetBumpInfoByIndexAndSpecGrill(value, isSpecGrill)}";
             break;
           }
         case ActionType.LightningViewDropGrils:
           {
-            trueValue = action.ToString();
+            message = action.ToString();
             break;
           }
         case ActionType.BumpOrderOne:
           {
-            trueValue = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(0)}";
+            message = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(0)}";
             break;
           }
         case ActionType.BumpOrderTwo:
           {
-            trueValue = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(1)}";
+            message = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(1)}";
             break;
           }
         case ActionType.BumpOrderThree:
           {
-            trueValue = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(2)}";
+            message = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(2)}";
             break;
           }
         case ActionType.BumpOrderFour:
           {
-            trueValue = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(3)}";
+            message = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(3)}";
             break;
           }
         case ActionType.BumpOrderFive:
           {
-            trueValue = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(4)}";
+            message = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(4)}";
             break;
           }
         case ActionType.BumpOrderSix:
           {
-            trueValue = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(5)}";
+            message = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(5)}";
             break;
           }
         case ActionType.BumpOrderSeven:
           {
-            trueValue = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(6)}";
+            message = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(6)}";
             break;
           }
         case ActionType.BumpOrderEight:
           {
-            trueValue = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(7)}";
+            message = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(7)}";
             break;
           }
         case ActionType.BumpOrderNine:
           {
-            trueValue = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(8)}";
+            message = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(8)}";
             break;
           }
         case ActionType.BumpOrderTen:
           {
-            trueValue = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(9)}";
+            message = $"{Constants.IdOperations.Bump} {view.GetBumpMessageByNumberFromCom(9)}";
             break;
           }
         case ActionType.LightningViewDropOrders:
           {
-            trueValue = $"{Constants.IdOperations.DropOrders}";
+            message = $"{Constants.IdOperations.DropOrders}";
             break;
           }
         case ActionType.HideOldOrdersErrorWithTimer:
@@ -153,7 +153,7 @@ namespace ZalbeTro.Domain.BussinesLogic.Logics
             break;
           }
       }
-      return trueValue;
+      return message;
     }
   }
 }
