@@ -23,14 +23,14 @@ namespace ZalbeTro.Models.LoadingStatus
                                                 defConfig.FrontConfig.EventLogging.JournalName,
                                                 defConfig.FrontConfig.EventLogging.DebugEventLogging)
                                             : new EventViewerHelper(logger, "Application", "Application", false);
-            var cd = new ComponentDefinitionActions(screen, logger, eventViewerHelper);
+            var actions = new ComponentDefinitionActions(screen, logger, eventViewerHelper);
 
             var settingsDefinition = new ComponentDefinition<IComponentDefinitionState>(
                 new ComponentDefinitionState
                 {
                     Id = ComponentDefinitionStateId.Settings
                 },
-                cd.SettingsAction
+                actions.SettingsAction
             );
             checker.AddComponentDefinition(settingsDefinition);
             // The connection check gets no action of its own. It starts as Info and moves only

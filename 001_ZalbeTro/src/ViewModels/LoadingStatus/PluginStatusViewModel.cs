@@ -58,7 +58,7 @@ namespace ZalbeTro.ViewModels.LoadingStatus
 
                     foreach (var zalbeTroInfo in zalbeTroWindowInfo.PluginStatus.ComponentStatuses)
                     {
-                        newComponentStatuses.Add(new global::LoadingStatus.UI.DataTypes.LoadingComponent
+                        newComponentStatuses.Add(new LoadingComponent
                         {
                             Title = zalbeTroInfo.Title,
                             Status = zalbeTroInfo.Status,

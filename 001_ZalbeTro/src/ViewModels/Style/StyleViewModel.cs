@@ -81,8 +81,8 @@ namespace ZalbeTro.ViewModels.Style
         {
             get
             {
-                int left = FontSizeRemovedModifier / 4;
-                return new Thickness(1, left * -1, 0, left);
+                int shift = FontSizeRemovedModifier / 4;
+                return new Thickness(1, shift * -1, 0, shift);
             }
         }
 

@@ -127,7 +127,7 @@ namespace ZalbeTro.ViewModels.Controls.Zones
                 || grillsInfo.Any(data => GrillViewModels.All(grill => grill.SortIndex != data.SortIndex)))
             {
                 var grillViewModelList = new System.Collections.Generic.List<IGrillViewModel>();
-                var flag = false;
+                var isGrillCreated = false;
                 foreach (var data in grillsInfo)
                 {
                     // Matching is by SortIndex, so duplicate SortIndex values in the current rows
@@ -142,20 +142,17 @@ namespace ZalbeTro.ViewModels.Controls.Zones
                     //Если блюдо не найдено - создаём заполняем
                     else
                     {
-                        var tmpGrillViewModel = grillFactory.Create();
-                        tmpGrillViewModel.SpecificUpdate(data);
-                        grillViewModelList.Add(tmpGrillViewModel);
-                        if (!flag)
-                        {
-                            flag = true;
-                        }
+                        var newGrillViewModel = grillFactory.Create();
+                        newGrillViewModel.SpecificUpdate(data);
+                        grillViewModelList.Add(newGrillViewModel);
+                        isGrillCreated = true;
                     }
                 }
 
                 GrillViewModels = grillViewModelList.ToArray();
                 grillViewModelList.Clear();
 
-                return flag;
+                return isGrillCreated;
             }
             
             // When the incoming list is shorter and holds no new SortIndex, the row set is kept.
@@ -207,9 +204,9 @@ namespace ZalbeTro.ViewModels.Controls.Zones
                 }
                 else
                 {
-                    var tmpSpecialGrillViewModel = specialGrillFactory.Create();
-                    tmpSpecialGrillViewModel.SpecificUpdate(data);
-                    specialGrillViewModelList.Add(tmpSpecialGrillViewModel);
+                    var newSpecialGrillViewModel = specialGrillFactory.Create();
+                    newSpecialGrillViewModel.SpecificUpdate(data);
+                    specialGrillViewModelList.Add(newSpecialGrillViewModel);
                 }
             }
 

@@ -15,7 +15,7 @@ public partial class GrillControl : ReactiveUserControl<IGrillViewModel>
 {
     public GrillControl()
     {
-        InitializeComponent(true);
+        InitializeComponent();
         // The layout's grill list is inherited as DataContext first, and ViewModel follows a later
         // DataContext only while the two were equal, so the tile takes its view model here.
         DataContextChanged += (_, _) => ViewModel = DataContext as IGrillViewModel;
@@ -48,7 +48,7 @@ public partial class GrillControl : ReactiveUserControl<IGrillViewModel>
                         // Brush.Parse throws on a null or malformed colour; the failure is only
                         // logged, so the tile keeps its previous background, initially the grey
                         // set in XAML.
-                        grBlock.Background = Brush.Parse(b!);
+                        grBlock.Background = Brush.Parse(b);
                     }
                     catch (Exception ex)
                     {
@@ -67,7 +67,7 @@ public partial class GrillControl : ReactiveUserControl<IGrillViewModel>
         });
     }
 
-    private void InputElement_OnTapped(object? sender, TappedEventArgs e)
+    private void InputElement_OnTapped(object sender, TappedEventArgs e)
     {
         if (DataContext is not IGrillViewModel viewModel) return;
         // The tile's parent Grid carries the grill list as its DataContext; a tap is silently

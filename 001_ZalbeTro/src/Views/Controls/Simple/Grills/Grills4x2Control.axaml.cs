@@ -26,7 +26,7 @@ public partial class Grills4x2Control : ReactiveUserControl<IGrillsViewModel>
                         // Only grills with IsVisible count: five grills with four visible shows
                         // the panel, three visible hides it. A null list gives null, which is not
                         // 4, so the panel hides.
-                        IsVisible = vm.GrillViewModels?.Where(vm => vm.IsVisible).Count() == 4;
+                        IsVisible = vm.GrillViewModels?.Where(g => g.IsVisible).Count() == 4;
                         if (!IsVisible)
                         {
                             if (gcFirst.DataContext is not null)

@@ -26,11 +26,11 @@ namespace ZalbeTro.Views.Controls.Simple.Grills
                 // is needed because the handler sets control properties.
                 this.WhenAnyValue(x => x.ViewModel.UpdatedAt)
                     .ObserveOn(RxApp.MainThreadScheduler)
-                    .Subscribe(UpdatedAt =>
+                    .Subscribe(dt =>
                     {
                         // Any DataContext that is not an IGrillsViewModel, including null, hides
                         // the whole control.
-                        if (!(DataContext is IGrillsViewModel cardEmissionViewModel))
+                        if (!(DataContext is IGrillsViewModel grillsViewModel))
                         {
                             IsVisible = false;
                             return;
@@ -39,7 +39,7 @@ namespace ZalbeTro.Views.Controls.Simple.Grills
                         // A null GrillViewModels makes the lifted comparison false, so the control
                         // hides. Four visible grills out of six also hide it.
                         IsVisible =
-                            cardEmissionViewModel.GrillViewModels?.Count(v => v.IsVisible) >= 5;
+                            grillsViewModel.GrillViewModels?.Count(v => v.IsVisible) >= 5;
 
                         if (!IsVisible)
                         {
@@ -59,12 +59,12 @@ namespace ZalbeTro.Views.Controls.Simple.Grills
                                 gcFifth.DataContext = null;
                         }
 
-                        if (IsVisible && cardEmissionViewModel.GrillViewModels != null)
+                        if (IsVisible && grillsViewModel.GrillViewModels != null)
                         {
                             // Slots are keyed by SortIndex, not list order. An index outside 0 to
                             // 4 is skipped, and a repeated index leaves the last such view model
                             // in that slot.
-                            foreach (var viewModel in cardEmissionViewModel.GrillViewModels)
+                            foreach (var viewModel in grillsViewModel.GrillViewModels)
                             {
                                 switch (viewModel.SortIndex)
                                 {
@@ -94,7 +94,7 @@ namespace ZalbeTro.Views.Controls.Simple.Grills
 
                         // This clearing depends only on the special list being null or empty, not
                         // on IsVisible, so a hidden control keeps its special view models bound.
-                        if (cardEmissionViewModel.SpecialGrillViewModels?.Any() != true)
+                        if (grillsViewModel.SpecialGrillViewModels?.Any() != true)
                         {
                             if (sgcFirst.DataContext != null)
                                 sgcFirst.DataContext = null;
@@ -124,10 +124,10 @@ namespace ZalbeTro.Views.Controls.Simple.Grills
 
                         // Special slots stay hidden when the control is hidden or has no special
                         // list.
-                        if (!IsVisible || cardEmissionViewModel.SpecialGrillViewModels == null)
+                        if (!IsVisible || grillsViewModel.SpecialGrillViewModels == null)
                             return;
 
-                        foreach (var viewModel in cardEmissionViewModel.SpecialGrillViewModels)
+                        foreach (var viewModel in grillsViewModel.SpecialGrillViewModels)
                         {
                             // Same SortIndex rule as the top row: out-of-range indexes are ignored
                             // and the last duplicate wins.
