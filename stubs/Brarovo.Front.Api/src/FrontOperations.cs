@@ -7,6 +7,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reactive.Subjects;
 using System.Text.Json;
 using Brarovo.Front.Api.Data.Common;
 using Brarovo.Front.Api.Data.Kitchen;
@@ -16,9 +17,9 @@ namespace Brarovo.Front.Api;
 public sealed class FrontOperations : IOperationService, INotificationService
 {
     private readonly ConcurrentDictionary<string, string> customData = new();
-    private readonly ConcurrentDictionary<string, NotificationSubject<string>> externalNotifications = new();
+    private readonly ConcurrentDictionary<string, ReplaySubject<string>> externalNotifications = new();
     private readonly ConcurrentDictionary<Guid, IKitchenOrder> kitchenOrders = new();
-    private readonly NotificationSubject<EntityChangedEventArgs<IKitchenOrder>> kitchenOrderChanged = new();
+    private readonly Subject<EntityChangedEventArgs<IKitchenOrder>> kitchenOrderChanged = new();
     private readonly string customDataPath;
 
     /// <summary>
@@ -33,7 +34,7 @@ public sealed class FrontOperations : IOperationService, INotificationService
         }
     }
 
-    public INotificationSubscription<EntityChangedEventArgs<IKitchenOrder>> KitchenOrderChanged => kitchenOrderChanged;
+    public IObservable<EntityChangedEventArgs<IKitchenOrder>> KitchenOrderChanged => kitchenOrderChanged;
 
     public void AddOrUpdateCustomData(string key, string data)
     {
@@ -72,9 +73,9 @@ public sealed class FrontOperations : IOperationService, INotificationService
         }
     }
 
-    public INotificationSubscription<string> GetExternalNotificationSubscription(string name)
+    public IObservable<string> GetExternalNotificationSubscription(string name)
     {
-        return externalNotifications.GetOrAdd(name, _ => new NotificationSubject<string>(true));
+        return externalNotifications.GetOrAdd(name, _ => new ReplaySubject<string>(1));
     }
 
     /// <summary>
@@ -82,7 +83,7 @@ public sealed class FrontOperations : IOperationService, INotificationService
     /// </summary>
     public void PublishExternalNotification(string name, string message)
     {
-        externalNotifications.GetOrAdd(name, _ => new NotificationSubject<string>(true)).Publish(message);
+        externalNotifications.GetOrAdd(name, _ => new ReplaySubject<string>(1)).OnNext(message);
     }
 
     public IReadOnlyList<IKitchenOrder> GetKitchenOrders()
@@ -97,14 +98,14 @@ public sealed class FrontOperations : IOperationService, INotificationService
     {
         var changeType = kitchenOrders.ContainsKey(order.Id) ? EntityChangeType.Changed : EntityChangeType.Added;
         kitchenOrders[order.Id] = order;
-        kitchenOrderChanged.Publish(new EntityChangedEventArgs<IKitchenOrder>(changeType, order));
+        kitchenOrderChanged.OnNext(new EntityChangedEventArgs<IKitchenOrder>(changeType, order));
     }
 
     public void RemoveKitchenOrder(Guid orderId)
     {
         if (kitchenOrders.TryRemove(orderId, out var order))
         {
-            kitchenOrderChanged.Publish(new EntityChangedEventArgs<IKitchenOrder>(EntityChangeType.Removed, order));
+            kitchenOrderChanged.OnNext(new EntityChangedEventArgs<IKitchenOrder>(EntityChangeType.Removed, order));
         }
     }
 }

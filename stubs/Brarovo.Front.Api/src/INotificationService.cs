@@ -1,4 +1,5 @@
 // Stand-in for the till's plug-in SDK (Brarovo.Front.Api): the changes the till tells plug-ins about.
+using System;
 using Brarovo.Front.Api.Data.Common;
 using Brarovo.Front.Api.Data.Kitchen;
 
@@ -9,5 +10,5 @@ public interface INotificationService
     /// <summary>
     /// A kitchen order was added, changed or removed.
     /// </summary>
-    INotificationSubscription<EntityChangedEventArgs<IKitchenOrder>> KitchenOrderChanged { get; }
+    IObservable<EntityChangedEventArgs<IKitchenOrder>> KitchenOrderChanged { get; }
 }

@@ -1,4 +1,5 @@
 // Stand-in for the till's plug-in SDK (Brarovo.Front.Api): the calls a plug-in makes into the till.
+using System;
 using System.Collections.Generic;
 using Brarovo.Front.Api.Data.Kitchen;
 
@@ -20,7 +21,7 @@ public interface IOperationService
     /// <summary>
     /// Messages another part of the till publishes under a name, for example CloudApiConnectionStatus.
     /// </summary>
-    INotificationSubscription<string> GetExternalNotificationSubscription(string name);
+    IObservable<string> GetExternalNotificationSubscription(string name);
 
     /// <summary>
     /// The kitchen orders the till holds now.
