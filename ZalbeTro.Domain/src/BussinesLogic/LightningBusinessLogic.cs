@@ -217,9 +217,9 @@ public class LightningBusinessLogic : IAgent
 	/// <summary>
 	/// Обработка ошибки установки соединения с сервером
 	/// </summary>
-	private void ServerConnectionFailedEvent(object sender, ServerConnectionFailedEventArgs e)
+	private void ServerConnectionFailedEventHandler(object sender, ServerConnectionFailedEventArgs e)
 	{
-		logger.Info($"[LightningBusinessLogic:ServerConnectionFailedEvent] Server connection attempt {e.AttemptNumber} failed: {e.Exception?.Message}.");
+		logger.Info($"[LightningBusinessLogic:ServerConnectionFailedEventHandler] Server connection attempt {e.AttemptNumber} failed: {e.Exception?.Message}.");
 
 		// The view shows how far the retries have got, against the configured ConnectionAttempts
 		// rather than the value passed to the connector.
@@ -353,7 +353,7 @@ public class LightningBusinessLogic : IAgent
 		tcpClient.MessageReceivedEvent += MessageReceivedEventHandler;
 		tcpClient.ServerConnectedEvent += ServerConnectedEventHandler;
 		tcpClient.ServerDisconnectedEvent += ServerDisconnectedEventHandler;
-		tcpClient.ServerConnectionFailedEvent += ServerConnectionFailedEvent;
+		tcpClient.ServerConnectionFailedEvent += ServerConnectionFailedEventHandler;
 	}
 
 	private void UnsubscribeToTcpConnectorEvents()
@@ -366,7 +366,7 @@ public class LightningBusinessLogic : IAgent
 		tcpClient.MessageReceivedEvent -= MessageReceivedEventHandler;
 		tcpClient.ServerConnectedEvent -= ServerConnectedEventHandler;
 		tcpClient.ServerDisconnectedEvent -= ServerDisconnectedEventHandler;
-		tcpClient.ServerConnectionFailedEvent -= ServerConnectionFailedEvent;
+		tcpClient.ServerConnectionFailedEvent -= ServerConnectionFailedEventHandler;
 	}
 
 	/// <summary>
